@@ -1,0 +1,16 @@
+using DevExpress.XamarinForms.Core.Themes;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DevExpress.XamarinForms.Editors.Themes {
+    [XamlFilePath("Themes/DarkTheme.xaml")]
+    public partial class DarkTheme : ResourceDictionary {
+        /// <summary>
+        /// InitializeComponent loads the XAML colors and merges the shared core styles into this
+        /// dictionary.
+        /// </summary>
+        public DarkTheme() {
+            this.InitializeComponent();
+        }
+    }
+}
