@@ -162,8 +162,8 @@ namespace barberbooking.Views.Clienti
             // projected first; note the order here is lon, lat while the pin Position below takes
             // lat, lon.
             var pospoint = SphericalMercator.FromLonLat(new MPoint(_bottega.CoordinateInMappa.Longitudine, _bottega.CoordinateInMappa.Latitudine));
-            // Home recentres on the shop at zoom level 10 whenever the map is reset.
-            map.Home = n => n.CenterOnAndZoomTo(pospoint, 10);
+            // Centres on the shop at zoom level 10 once the map view has its size.
+            map.Navigator.CenterOnAndZoomTo(pospoint, 10);
             mapView.Map = map;
             map.Navigator.ZoomTo(10);
             mapView.Pins.Add(new Pin(new MapView())
