@@ -32,6 +32,10 @@ namespace barberbooking
         public static Barbiere Barbiere { get; set; }
         public static Cliente Cliente { get; set; }
         public static string Token { get; set; }
+        /// <summary>
+        /// Owner code of this personalised app (store link of PopupRecensione).
+        /// </summary>
+        public static string P_Codice => InfoPersonalizzata.CodiceProprietario;
 
     
 

@@ -9,13 +9,15 @@ namespace barberbooking.Models
             backGroundColor = Color.FromRgb(58, 153, 215);
         }
 
+        public static Color backGroundColor;
+
         public const float versione = (float)0.3;
         public static int cornerRadiusSlot = 5;
 
         /// <summary>
         /// All endpoint URLs below concatenate onto baseurl, so it must keep its trailing slash.
         /// </summary>
-        public static string baseurl = "https://api.booking.example:443/";
+        public static string baseurl = System.Environment.GetEnvironmentVariable("BARBERBOOKING_URL") ?? "https://api.booking.example:443/";
         /// <summary>
         /// Computed on each read, so changing baseurl at runtime redirects every endpoint, e.g.
         /// homeUrl becomes baseurl plus "home/".

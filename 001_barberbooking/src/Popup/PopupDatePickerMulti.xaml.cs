@@ -1,5 +1,4 @@
 using barberbooking.Models;
-using Mapsui.Projection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +12,8 @@ namespace barberbooking.Popup
     public partial class PopupDatePickerMulti : Xamarin.CommunityToolkit.UI.Views.Popup
     {
         private HashSet<DateTime> tappedDay;
+        private Color coloreSelezionato;
+        private Color coloreNonSelezionato;
         
         private DateTime dataMese;
         public string labelMeseText

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using barberbooking.Data;
-using barberbooking.UI;
 
 namespace barberbooking.Popup
 {

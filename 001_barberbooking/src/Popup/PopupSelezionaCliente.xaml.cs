@@ -61,7 +61,7 @@ namespace barberbooking.Popup
         {
             var user = (UtenteClient)e.Item;
             // Only customers of type CL close the popup; tapping anyone else does nothing.
-            if (user.TipoUtente == TipoUtente.CL)
+            if (user.TipoUtente == TipoUtente.Cliente)
                 Dismiss(user);
         }
         public void OnMorePageClicked(object sender, EventArgs e)
@@ -88,7 +88,7 @@ namespace barberbooking.Popup
             {
                 UsernameMittente = App.Utente.Username,
                 Filtro = filtro,
-                TipoUtente = TipoUtente.CL,
+                TipoUtente = TipoUtente.Cliente,
                 Pagina = pagina
             });
             if (result.IsSuccessStatusCode)

@@ -101,7 +101,7 @@ namespace barberbooking.Views
             SpanDescrizione.Text = slotPrenotazione.Descrizione;
 
             // The call button starts hidden in the XAML and is shown only to barbers and owners.
-            if (App.Utente.TipoUtente == TipoUtente.Barbiere || App.Utente.TipoUtente == TipoUtente.Proprietario)
+            if (App.Utente.TipoUtente == TipoUtente.Barbiere || App.Utente.TipoUtente == TipoUtente.Bottega)
                 ButtonChiama.IsVisible = true;
         }
 

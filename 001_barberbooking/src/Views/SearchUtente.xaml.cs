@@ -12,7 +12,6 @@ using BarberBooking.Domain.JSONModel;
 using barberbooking.Models;
 using barberbooking.Views.Botteghe;
 using System.Collections.ObjectModel;
-using barberbooking.Interfaces;
 using System.Net;
 
 namespace barberbooking.Views

@@ -2,7 +2,6 @@ using BarberBooking.Domain.JSONModel;
 using BarberBooking.Domain.Models;
 using barberbooking.Models;
 using barberbooking.Services;
-using barberbooking.Settings;
 using barberbooking.Views.Clienti;
 using Plugin.FirebasePushNotification;
 using System;
@@ -24,7 +23,7 @@ namespace barberbooking.Views
         public Signin()
         {
             InitializeComponent();
-            imageBackground.Source = InfoPersonalizzata.GetSourceFotoPersonalizzate(FotoPersonalizzataModel.Tipo.Background, true);
+            imageBackground.Source = InfoPersonalizzata.GetSourceFotoPersonalizzate(FotoPersonalizzataModel.Tipo.Login, true);
             labelSesso.TextColor = Color.White;
             labelCheckBoxDataNascita.TextColor = Color.White;
             labelDataNascita.TextColor = Color.White;

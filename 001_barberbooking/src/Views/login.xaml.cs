@@ -18,8 +18,8 @@ namespace barberbooking.Views
         public Login()
         {
             InitializeComponent();
-            Icon.Source = InfoPersonalizzata.GetSourceFotoPersonalizzate(FotoPersonalizzataModel.Tipo.logo, true);
-            imageBackground.Source = InfoPersonalizzata.GetSourceFotoPersonalizzate(FotoPersonalizzataModel.Tipo.login, true);
+            Icon.Source = InfoPersonalizzata.GetSourceFotoPersonalizzate(FotoPersonalizzataModel.Tipo.Logo, true);
+            imageBackground.Source = InfoPersonalizzata.GetSourceFotoPersonalizzate(FotoPersonalizzataModel.Tipo.Login, true);
             label_ResetPassword.TextColor = Color.White;
             Button_Signin.TextColor = Color.White;
             labelSaloni.IsVisible = false;

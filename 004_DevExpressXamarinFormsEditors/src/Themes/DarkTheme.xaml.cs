@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace DevExpress.XamarinForms.Editors.Themes {
-    [XamlFilePath("Themes/DarkTheme.xaml")]
     public partial class DarkTheme : ResourceDictionary {
         /// <summary>
         /// InitializeComponent loads the XAML colors and merges the shared core styles into this

@@ -1,21 +1,14 @@
 using barberbooking.Data;
-using barberbooking.Service;
-using barberbooking.Service.Calendario;
 using barberbooking.ViewModel;
-using barberbooking.ViewModel.Barbieri;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Color = Xamarin.Forms.Color;
-using Domain;
-using static Domain.BarberBooking;
 
 namespace barberbooking.Views.Barbieri
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BarbiereHome : ContentPage
     {
-        static bool firstTimeModificaData = true;
         protected override async void OnAppearing()
         {
             base.OnAppearing();

@@ -8,6 +8,8 @@ namespace barberbooking.Views.Barbieri
     {
         private sealed partial class ms
         {
+            internal BarbiereHome root;
+
             /// <summary>
             /// Builds one appointment row; every binding path resolves against the row's own item,
             /// so it must expose all paths used here or those parts stay blank or default.

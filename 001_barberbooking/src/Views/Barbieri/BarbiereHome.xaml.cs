@@ -53,6 +53,8 @@ namespace barberbooking.Views.Barbieri
         public BarbiereHome()
         {
             InitializeComponent();
+            this.collectionData.ItemTemplate = this.TemplateData();
+            this.listView.ItemTemplate = new DataTemplate(() => new ms { root = this }.LoadDataTemplate());
 
             // The two pickers do different things. datePickerSpostamento opens a new booking on
             // the first shop for the picked date, and datePickerData only changes the day shown on
@@ -91,33 +93,6 @@ namespace barberbooking.Views.Barbieri
                     return false;
                 }
             });
-        }
-
-        protected override async void OnAppearing()
-        {
-            // The status bar colour follows the system theme. OnDisappearing sets it back to
-            // different colours.
-            if (Application.Current.RequestedTheme == OSAppTheme.Dark)
-            { //Check android + scherma impostato su telefono
-                IStatusBarChangeColor tmp = DependencyService.Get<IStatusBarChangeColor>();
-                if (tmp != null)
-                    tmp.SetStatusBarColor(Color.White, true);
-            }
-            else
-            {
-                IStatusBarChangeColor tmp = DependencyService.Get<IStatusBarChangeColor>();
-                if (tmp != null)
-                    tmp.SetStatusBarColor(Color.FromArgb(245, 245, 245), true);
-
-            }
-            // The device id is updated only when the token refresh succeeds. The barber reload
-            // below still runs whatever the outcome.
-            HttpResponseMessage risposta = await App.RestService.AggiornaToken(App.Utente.Username);
-            if (risposta.IsSuccessStatusCode)
-            {
-                App.Utente.DeviceId = await App.RestService.RimuoviCapi();
-            }
-            await this.GetMyBarbiere();
         }
 
         protected override void OnDisappearing()

@@ -6,7 +6,7 @@ using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 namespace barberbooking.Views.Barbieri
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class TabPageBarbiere : TabbedPage
+    public partial class TabPageBarbiere : Xamarin.Forms.TabbedPage
     {
         public TabPageBarbiere()
         {

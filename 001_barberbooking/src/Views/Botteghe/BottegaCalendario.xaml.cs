@@ -31,6 +31,8 @@ namespace barberbooking.Views.Botteghe
             TipicoChiuso,
         }
         private Dictionary<TipoGiorno, string> LegendaGiorno;
+        private Dictionary<TipoGiorno, Color> ColoreGiorno;
+        private Color coloreGiornoSelezionato;
         public BottegaCalendario()
         {
             // The colours depend on the theme at construction time. A theme change while the page
@@ -419,7 +421,7 @@ namespace barberbooking.Views.Botteghe
                     // once for a message. Cancelling the popup aborts the whole reset.
                     if (!App.Bottega.SettimanaTipica.TryGetValue(data.DayOfWeek.ToString(), out TypicalDayOfWeek tipico) || !tipico.Aperto)
                     {
-                        var resultpopup = await Navigation.ShowPopupAsync(new PopupWarning("", deleteSchedulazioni: true)) as PopupWarning.WarningResult;
+                        var resultpopup = await Navigation.ShowPopupAsync(new PopupWarning("", buttonAnnullaVisible: true)) as PopupWarning.WarningResult;
                         if (resultpopup != null && resultpopup.Ok)
                         {
                             // If no selected day falls on a weekly rest day, Notifica stays empty
@@ -485,7 +487,7 @@ namespace barberbooking.Views.Botteghe
                         {
                             // The popup warning that bookings will be cancelled is shown for every
                             // close, even after the yes/no confirmation.
-                            var resultpopup = await Navigation.ShowPopupAsync(new PopupWarning("", deleteSchedulazioni: true)) as PopupWarning.WarningResult;
+                            var resultpopup = await Navigation.ShowPopupAsync(new PopupWarning("", buttonAnnullaVisible: true)) as PopupWarning.WarningResult;
                             if (resultpopup != null && resultpopup.Ok)
                             {
                                 string Messaggio = "";

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace barberbooking.Views.Botteghe
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BottegaHome : ContentPage
     {
         /// <summary>
@@ -47,7 +46,7 @@ namespace barberbooking.Views.Botteghe
             // "dd" always gives two digits, so the 5th shows as "05".
             dayLabel.SetBinding(Label.TextProperty, new Binding("Data", stringFormat: "{0:dd}"));
             // The first colour applies in the light theme and the second in the dark theme.
-            dayLabel.SetOnAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+            dayLabel.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
             dateStack.Children.Add(dayLabel);
 
             var weekdayLabel = new Label
@@ -60,7 +59,7 @@ namespace barberbooking.Views.Botteghe
             };
             // "ddd" gives the short weekday name in the current culture.
             weekdayLabel.SetBinding(Label.TextProperty, new Binding("Data", stringFormat: "{0:ddd}"));
-            weekdayLabel.SetOnAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+            weekdayLabel.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
             dateStack.Children.Add(weekdayLabel);
 
             dateFrame.Content = dateStack;

@@ -1,6 +1,3 @@
-using barberbooking.Utils;
-using barberbooking.ViewModels.Botteghe;
-using Plugin.FirebasePushNotification;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -7,6 +7,7 @@ using barberbooking.Data;
 using barberbooking.DomainStandard.JSONModel;
 using barberbooking.Models;
 using barberbooking.Views.Botteghe.Menu;
+using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -35,6 +36,8 @@ namespace barberbooking.Views.Botteghe
         public BottegaHome()
         {
             InitializeComponent();
+            collectionData.ItemTemplate = new DataTemplate(LoadDateTemplate);
+            listView.ItemTemplate = new DataTemplate(CreaCellaPrenotazione);
             datePickerData.DateSelected += async (o, e) =>
             {
                 CreazioneDateGrafica(datePickerData.Date);
@@ -401,6 +404,207 @@ namespace barberbooking.Views.Botteghe
                 ColumnIndexOperatori.Add(barbiereUsername, index);
                 index += 2;
             }
+        }
+
+        /// <summary>
+        /// Builds the appointment card as a ViewCell; every binding path is a property name on
+        /// SlotPrenotazioneViewClient, so renaming one of those properties silently blanks the matching label or
+        /// icon instead of failing to compile.
+        /// </summary>
+        ViewCell CreaCellaPrenotazione()
+        {
+            double small = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+
+            var labelCliente = new Label
+            {
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                HorizontalTextAlignment = TextAlignment.Start,
+                FontAttributes = FontAttributes.Bold
+            };
+            labelCliente.SetBinding(Label.TextProperty, "ClienteNomeCompleto");
+            labelCliente.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+            var tapCliente = new TapGestureRecognizer();
+            tapCliente.Tapped += LabelCliente_Tapped;
+            // The username is passed as the command parameter; LabelCliente_Tapped reads it from
+            // the label's first gesture recognizer.
+            tapCliente.SetBinding(TapGestureRecognizer.CommandParameterProperty, "ClienteUsername");
+            labelCliente.GestureRecognizers.Add(tapCliente);
+
+            var labelServizi = new Label
+            {
+                FontSize = small,
+                HorizontalTextAlignment = TextAlignment.Start,
+                FontAttributes = FontAttributes.Bold
+            };
+            labelServizi.SetBinding(Label.TextProperty, "ServiziPrenotatiString", stringFormat: "Servizi: {0}");
+            labelServizi.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+
+            var labelOperatore = new Label { FontAttributes = FontAttributes.Bold };
+            labelOperatore.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+            var spanOperatore = new Span { Text = "Operatore: ", FontSize = small };
+            var spanBarbiere = new Span { FontSize = small };
+            spanBarbiere.SetBinding(Span.TextProperty, "Barbiere");
+            var testoOperatore = new FormattedString();
+            testoOperatore.Spans.Add(spanOperatore);
+            testoOperatore.Spans.Add(spanBarbiere);
+            labelOperatore.FormattedText = testoOperatore;
+
+            var labelDescrizione = new Label
+            {
+                FontSize = small,
+                HorizontalTextAlignment = TextAlignment.Start,
+                FontAttributes = FontAttributes.Bold
+            };
+            labelDescrizione.SetBinding(Label.TextProperty, "Descrizione", stringFormat: "Descrizione: {0}");
+            labelDescrizione.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+
+            var stackCliente = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                HorizontalOptions = LayoutOptions.StartAndExpand
+            };
+            stackCliente.Children.Add(labelCliente);
+            stackCliente.Children.Add(labelServizi);
+            stackCliente.Children.Add(labelOperatore);
+            stackCliente.Children.Add(labelDescrizione);
+
+            var imageSpostati = new Image { WidthRequest = 30, HeightRequest = 30, Source = "warning.png", VerticalOptions = LayoutOptions.Start, HorizontalOptions = LayoutOptions.End };
+            imageSpostati.SetBinding(VisualElement.IsVisibleProperty, "HasAppuntamentiSpostati");
+
+            var imagePeriodico = new Image { WidthRequest = 30, HeightRequest = 30, Source = "periodiche100.png", VerticalOptions = LayoutOptions.Start, HorizontalOptions = LayoutOptions.End };
+            imagePeriodico.SetBinding(VisualElement.IsVisibleProperty, "Periodico");
+            imagePeriodico.SetAppThemeColor(IconTintColorEffect.TintColorProperty, Color.White, Color.Black);
+
+            var imageCompleanno = new Image { WidthRequest = 30, HeightRequest = 30, Source = "cake.png", VerticalOptions = LayoutOptions.Start, HorizontalOptions = LayoutOptions.End };
+            imageCompleanno.SetBinding(VisualElement.IsVisibleProperty, "CompleannoCliente");
+            imageCompleanno.SetAppThemeColor(IconTintColorEffect.TintColorProperty, Color.White, Color.Black);
+
+            // The messages icon and its count label share this single 30x30 cell, so the red count
+            // is drawn centred on top of the icon.
+            var gridMessaggi = new Grid { WidthRequest = 30, HeightRequest = 30 };
+            gridMessaggi.SetBinding(VisualElement.IsVisibleProperty, "ThereAreMexPrenotazione");
+            gridMessaggi.RowDefinitions.Add(new RowDefinition { Height = 30 });
+            gridMessaggi.ColumnDefinitions.Add(new ColumnDefinition { Width = 30 });
+
+            var imageMessaggi = new Image { WidthRequest = 30, HeightRequest = 30, Source = "book.png", VerticalOptions = LayoutOptions.Start, HorizontalOptions = LayoutOptions.End };
+            imageMessaggi.SetAppThemeColor(IconTintColorEffect.TintColorProperty, Color.White, Color.Black);
+            var tapMessaggi = new TapGestureRecognizer();
+            tapMessaggi.Tapped += ButtonMexPrenotazione_Clicked;
+            // The appointment Id becomes the tap parameter; ButtonMexPrenotazione_Clicked opens
+            // that booking's messages with it.
+            tapMessaggi.SetBinding(TapGestureRecognizer.CommandParameterProperty, "Id");
+            imageMessaggi.GestureRecognizers.Add(tapMessaggi);
+            gridMessaggi.Children.Add(imageMessaggi);
+
+            var labelMessaggi = new Label
+            {
+                TextColor = Color.Red,
+                VerticalTextAlignment = TextAlignment.Center,
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Center,
+                Margin = new Thickness(0),
+                FontAttributes = FontAttributes.Bold
+            };
+            labelMessaggi.SetBinding(Label.TextProperty, "MessaggiPrenotazioneString");
+            gridMessaggi.Children.Add(labelMessaggi);
+
+            var labelOraInizio = new Label
+            {
+                VerticalTextAlignment = TextAlignment.Center,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                HorizontalOptions = LayoutOptions.End,
+                Margin = new Thickness(0, 0, 5, 0),
+                FontAttributes = FontAttributes.Bold
+            };
+            labelOraInizio.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+            labelOraInizio.SetBinding(Label.TextProperty, "OraInizio", stringFormat: "{0:HH:mm}");
+
+            var labelOraFine = new Label
+            {
+                VerticalTextAlignment = TextAlignment.Center,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                HorizontalOptions = LayoutOptions.End,
+                Margin = new Thickness(0, 0, 5, 0),
+                FontAttributes = FontAttributes.Bold
+            };
+            labelOraFine.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+            labelOraFine.SetBinding(Label.TextProperty, "OraFine", stringFormat: "{0:HH:mm}");
+
+            var stackInfo = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                HorizontalOptions = LayoutOptions.EndAndExpand
+            };
+            // Column 1 is the Auto-width column added below, so the icons and times stay at their
+            // natural width while the client details take the remaining space.
+            Grid.SetColumn(stackInfo, 1);
+            stackInfo.Children.Add(imageSpostati);
+            stackInfo.Children.Add(imagePeriodico);
+            stackInfo.Children.Add(imageCompleanno);
+            stackInfo.Children.Add(gridMessaggi);
+            stackInfo.Children.Add(labelOraInizio);
+            stackInfo.Children.Add(labelOraFine);
+
+            var gridIntestazione = new Grid();
+            gridIntestazione.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            gridIntestazione.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            gridIntestazione.Children.Add(stackCliente);
+            gridIntestazione.Children.Add(stackInfo);
+
+            // Every action button carries the appointment Id as CommandParameter; the handlers
+            // depend on that to find their slot in slotsPrenotazione.
+            Button CreaPulsante(string testo, EventHandler onClicked)
+            {
+                var pulsante = new Button { Text = testo, CornerRadius = 15, TextColor = Color.Black };
+                pulsante.SetAppThemeColor(VisualElement.BackgroundColorProperty, Color.White, Color.Orange);
+                pulsante.Clicked += onClicked;
+                pulsante.SetBinding(Button.CommandParameterProperty, "Id");
+                return pulsante;
+            }
+
+            var gridPulsanti = new Grid();
+            gridPulsanti.RowDefinitions.Add(new RowDefinition { Height = 30 });
+            gridPulsanti.RowDefinitions.Add(new RowDefinition { Height = 30 });
+
+            // No column is set, so Chiama sits in column 0 of the first row; Servito and Disdici
+            // fill columns 1 and 2.
+            var buttonChiama = CreaPulsante("Chiama", OnChiama);
+            gridPulsanti.Children.Add(buttonChiama);
+
+            var buttonServito = CreaPulsante("Servito", OnServito);
+            Grid.SetColumn(buttonServito, 1);
+            gridPulsanti.Children.Add(buttonServito);
+
+            var buttonDisdici = CreaPulsante("Disdici", OnEliminato);
+            Grid.SetColumn(buttonDisdici, 2);
+            gridPulsanti.Children.Add(buttonDisdici);
+
+            var buttonSposta = CreaPulsante("Sposta", OnSpostato);
+            buttonSposta.HorizontalOptions = LayoutOptions.FillAndExpand;
+            Grid.SetRow(buttonSposta, 1);
+            // Sposta spans all three columns of the second row, so the three buttons above set the
+            // width of the grid.
+            Grid.SetColumnSpan(buttonSposta, 3);
+            gridPulsanti.Children.Add(buttonSposta);
+
+            var stackPrincipale = new StackLayout { Orientation = StackOrientation.Vertical };
+            stackPrincipale.Children.Add(gridIntestazione);
+            stackPrincipale.Children.Add(gridPulsanti);
+
+            var frame = new Frame
+            {
+                Margin = new Thickness(10, 0, 10, 10),
+                Padding = 20,
+                HasShadow = true,
+                Content = stackPrincipale
+            };
+            frame.SetAppThemeColor(VisualElement.BackgroundColorProperty, Color.FromHex("#1C3473"), Color.White);
+            frame.SetAppThemeColor(ShadowEffect.ColorProperty, Color.Black, Color.White);
+            frame.SetValue(ShadowEffect.RadiusProperty, 5d);
+            // Opacity comes from the item, so each appointment can be dimmed on its own.
+            frame.SetBinding(VisualElement.OpacityProperty, "Opacita");
+
+            return new ViewCell { View = frame };
         }
     }
 }

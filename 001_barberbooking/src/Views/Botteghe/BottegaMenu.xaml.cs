@@ -1,11 +1,8 @@
 using System;
-using System.Dynamic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CalendarioEsempio.Views;
-using barberbooking.Views.Prodotti;
 
 #pragma warning disable CS0648
 namespace barberbooking.Views.Botteghe
@@ -30,7 +27,6 @@ namespace barberbooking.Views.Botteghe
 		public BottegaMenu()
 		{
 			InitializeComponent();
-			Title = App.ListaComunePerProvince[0].NomeAttivita.ToUpper();
 		}
 		#endregion
 
@@ -153,101 +149,79 @@ namespace barberbooking.Views.Botteghe
 
 		private async void TapClienti_Tapped(object sender, EventArgs e)
 		{
-			if(!App.SceltaComune)
-				await Navigation.PushAsync(new GestioneUtenti(Services.APIClienti.TipoUtente.Cliente), true);
+			await Navigation.PushAsync(new SearchClientiAvanzata(), true);
 		}
 
 
 		private async void TapBarbieri_Tapped(object sender, EventArgs e)
 		{
-			if (!App.SceltaComune)
-				await Navigation.PushAsync(new GestioneUtenti(Services.APIClienti.TipoUtente.Operatore), true);
+			await Navigation.PushAsync(new Profilo.BottegaBarbieri(), true);
 		}
 
 
 		private async void TapServizi_Tapped(object sender, EventArgs e)
 		{
-			if (!App.SceltaComune)
-				await Navigation.PushAsync(new GestioneServizi(), true);
+			await Navigation.PushAsync(new Profilo.BottegaListinoServizi(), true);
 		}
 
 
 		private async void TapPagamenti_Tapped(object sender, EventArgs e)
 		{
-			string result;
-			try
-			{
-				string Username = string.Format("{0}", App.ListaComunePerProvince[0].Username);
-				string Password = string.Format("{0}", App.ListaComunePerProvince[0].Password);
-				string url = string.Format("http://documenti.example/notifiche/CambioPiano/MensilizzazionePDF?Username={0}&Password={1}", Username, Password);
-				Device.OpenUri(new Uri(url));
-			}
-			catch (Exception err)
-			{
-				result = err.Message;
-			}
+			await Navigation.PushAsync(new Profilo.BottegaPagamenti(), true);
 		}
 
 
 		private async void TapProdotti_Tapped(object sender, EventArgs e)
 		{
-			if (!App.SceltaComune)
-				await Navigation.PushAsync(new ElencoProdotti(), true);
+			await Navigation.PushAsync(new Profilo.BottegaListinoProdotti(), true);
 		}
 
 
 		private async void TapPromozioni_Tapped(object sender, EventArgs e)
 		{
-			if (!App.SceltaComune)
-				await Navigation.PushAsync(new ElencoPromozioni(), true);
+			await Navigation.PushAsync(new Profilo.BottegaPromozioni(), true);
 		}
 
 
 		private async void TapStatistiche_Tapped(object sender, EventArgs e)
 		{
-			await Task.Delay(250);
+			await Navigation.PushAsync(new Menu.BottegaTabPageStatistiche(), true);
 		}
 
 
 		private async void TapAltro_Tapped(object sender, EventArgs e)
 		{
-			if (!App.SceltaComune)
-				await Navigation.PushAsync(new OrarioAttivitaImpostazioni(), true);
+			await Navigation.PushAsync(new Profilo.BottegaAltro(), true);
 		}
 
 
 		private async void TapTessera_Tapped(object sender, EventArgs e)
 		{
-			if (!App.SceltaComune)
-				await Navigation.PushAsync(new TessereFedelta(), true);
+			await Navigation.PushAsync(new Profilo.BottegaTessera(), true);
 		}
 
 
 		private async void TapAppuntamentiPeriodici_Tapped(object sender, EventArgs e)
 		{
-			if (!App.SceltaComune)
-				await Navigation.PushAsync(new AppuntamentiPeriodiciClienti(), true);
+			await Navigation.PushAsync(new Profilo.BottegaAppuntamentiPeriodici(), true);
 		}
 
 
 		private async void TapComunicazioni_Tapped(object sender, EventArgs e)
 		{
-			if (!App.SceltaComune)
-				await Navigation.PushAsync(new NotificheInviateBottega(), true);
+			await Navigation.PushAsync(new Profilo.BottegaComunicazioni(), true);
 		}
 
 
 		private async void TapGiorniSettimanali_Tapped(object sender, EventArgs e)
 		{
-			if (!App.SceltaComune)
-				await Navigation.PushAsync(new GestioneOrariGiornateSettimanali(), true);
+			await Navigation.PushAsync(new Profilo.BottegaSettimanaTipica(), true);
 		}
 
 
 		private async void TapSMS_Tapped(object sender, EventArgs e)
 		{
-			if (!App.SceltaComune)
-				await Navigation.PushAsync(new SMSEmailNotifiche(), true);
+			await Navigation.PushAsync(new Profilo.BottegaSMSPage(), true);
 		}
 
 

@@ -59,7 +59,7 @@ namespace barberbooking.Views.Botteghe
             var result = await App.RestService.GetClienti(new SearchClientiModel()
             {
                 UsernameBottega = App.Bottega.Username,
-                TipoRicercaCliente = TipoRicercaCliente.TutteLeBotteghe,
+                TipoRicercaCliente = TipoRicercaCliente.LastPrenotazioneServita,
                 Pagina = pagina
             });
 

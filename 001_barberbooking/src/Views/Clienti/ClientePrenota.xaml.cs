@@ -191,7 +191,7 @@ namespace barberbooking.Views.Clienti
             bool unAsInfoPersonalizzata;
             // The out flag says whether a custom booking background exists. When it does, the
             // frame switches to the dark colour behind the half-transparent image.
-            ImageSource sfondo = InfoPersonalizzata.GetSourceFotoPersonalizzate(FotoPersonalizzataModel.Tipo.Prenotazione, out unAsInfoPersonalizzata, true);
+            ImageSource sfondo = InfoPersonalizzata.GetSourceFotoPersonalizzate(FotoPersonalizzataModel.Tipo.Page0, out unAsInfoPersonalizzata, true);
             if (unAsInfoPersonalizzata)
             {
                 frameContenitoreSfondo.BackgroundColor = Color.FromHex("#212121");

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using barberbooking.DomainStandard.JSONModel;
 using barberbooking.Models;
-using barberbooking.Views.Botteghe.BottegaHome;
+using static barberbooking.Views.Botteghe.BottegaHome;
 using BarberBooking.Domain.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,8 +1,6 @@
 using BarberBooking.Domain.Models;
-using barberbooking.Extensions;
 using barberbooking.Models;
 using barberbooking.Popup;
-using barberbooking.Resources;
 using barberbooking.Services;
 using System;
 using System.Collections.Generic;

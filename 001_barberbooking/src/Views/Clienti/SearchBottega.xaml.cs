@@ -37,11 +37,11 @@ namespace barberbooking.Views.Clienti
 
             // Without a user, or with a neutral one, there is no gender filter to lift, so the
             // hint is hidden.
-            if (App.Utente == null || App.Utente.Sesso == Sesso.Neutro)
+            if (App.Utente == null || App.Utente.Sesso == Sesso.NonSpecificato)
             {
                 this.frameVisualizzaSessoNeutro.IsVisible = false;
             }
-            else if (App.Utente.Sesso == Sesso.M)
+            else if (App.Utente.Sesso == Sesso.Maschio)
             {
                 spanSesso.Text = "maschili.";
             }

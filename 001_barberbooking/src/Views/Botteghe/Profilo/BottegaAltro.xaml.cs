@@ -15,6 +15,30 @@ namespace barberbooking.Views.Botteghe.Profilo
         /// </summary>
         readonly List<string> tipiGraficaSceltaServizi = new List<string> { "Lista", "Blocchi" };
 
+        private ToolbarItem SaveItem;
+        private CheckBox checkBox_VisualizzazioneOperatoriInFerie;
+        private CheckBox checkBox_OperatoriPossonoDisdire;
+        private Picker picker_MinutiVisualizzazioneRigheCalendario;
+        private CheckBox checkBox_ServitoConProdotti;
+        private CheckBox checkBox_ServitoConPrezzi;
+        private CheckBox checkBox_MostraRicercaPrenotazioni;
+        private Picker picker_servizioGettonato;
+        private CheckBox checkBox_CancellarePrenotazioniServite;
+        private Entry entry_NSlotMediamenteAffollato;
+        private Entry entry_NSlotAffollato;
+        private CheckBox checkBox_AccettaClientiManualmente;
+        private CheckBox checkBox_VerificaNumeroTelefonico;
+        private CheckBox checkBox_MostrareTelefonoContatti;
+        private CheckBox checkBox_MostraDurataAppuntamenti;
+        private Entry entry_giorniFuturiPrenotabili;
+        private Entry entry_maxPrenotazioniUtente;
+        private CheckBox checkBox_MostraSoloOraInizioSlotPrenotazioneCliente;
+        private Entry entry_MinutiDelayPrenotazioneGiornaliera;
+        private Entry entry_MinutiMaxDisdettaPrenotazione;
+        private Picker picker_GraficaSceltaServizi;
+        private CheckBox checkBox_RimuovereNotificaCiManchi;
+        private ActivityIndicator ActivitySpinner;
+
         public BottegaAltro()
         {
             InitializeComponent();
@@ -191,6 +215,192 @@ namespace barberbooking.Views.Botteghe.Profilo
             // Returning true always suppresses the default back navigation; the page is popped
             // from the dispatched callback instead.
             return true;
+        }
+
+        /// <summary>
+        /// The layout is built in code. Each numeric setting uses a numeric keyboard entry, each
+        /// flag a checkbox, and the two pickers get their own full-width row.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            Title = "Altre impostazioni";
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+                Padding = new Thickness(0, 20, 0, 0);
+            }
+
+            SaveItem = new ToolbarItem { IconImageSource = "save_black_48dp" };
+            SaveItem.Clicked += SaveToolbarItem_Clicked;
+            ToolbarItems.Add(SaveItem);
+
+            checkBox_VisualizzazioneOperatoriInFerie = CreaCheckBox();
+            checkBox_OperatoriPossonoDisdire = CreaCheckBox();
+            picker_MinutiVisualizzazioneRigheCalendario = new Picker
+            {
+                WidthRequest = 70,
+                HorizontalTextAlignment = TextAlignment.Center
+            };
+            picker_MinutiVisualizzazioneRigheCalendario.Items.Add("10");
+            picker_MinutiVisualizzazioneRigheCalendario.Items.Add("15");
+            picker_MinutiVisualizzazioneRigheCalendario.Items.Add("20");
+            picker_MinutiVisualizzazioneRigheCalendario.Items.Add("30");
+            picker_MinutiVisualizzazioneRigheCalendario.Items.Add("60");
+
+            checkBox_ServitoConProdotti = CreaCheckBox();
+            checkBox_ServitoConPrezzi = CreaCheckBox();
+            checkBox_MostraRicercaPrenotazioni = CreaCheckBox();
+            picker_servizioGettonato = new Picker();
+            checkBox_CancellarePrenotazioniServite = CreaCheckBox();
+            entry_NSlotMediamenteAffollato = CreaEntryNumerica();
+            entry_NSlotAffollato = CreaEntryNumerica();
+
+            checkBox_AccettaClientiManualmente = CreaCheckBox();
+            checkBox_VerificaNumeroTelefonico = CreaCheckBox();
+            checkBox_MostrareTelefonoContatti = CreaCheckBox();
+            checkBox_MostraDurataAppuntamenti = CreaCheckBox();
+            entry_giorniFuturiPrenotabili = CreaEntryNumerica();
+            entry_maxPrenotazioniUtente = CreaEntryNumerica();
+            checkBox_MostraSoloOraInizioSlotPrenotazioneCliente = CreaCheckBox();
+            entry_MinutiDelayPrenotazioneGiornaliera = CreaEntryNumerica();
+            entry_MinutiMaxDisdettaPrenotazione = CreaEntryNumerica();
+            picker_GraficaSceltaServizi = new Picker();
+            checkBox_RimuovereNotificaCiManchi = CreaCheckBox();
+
+            var sezioneOperatori = CreaSezione(
+                CreaRigaControllo(checkBox_VisualizzazioneOperatoriInFerie, "Visualizza operatori in ferie"),
+                CreaRigaControllo(checkBox_OperatoriPossonoDisdire, "Gli operatori possono disdire le prenotazioni"),
+                CreaRigaControllo(picker_MinutiVisualizzazioneRigheCalendario, "Minuti visualizzati nel calendario"));
+
+            var sezioneSalone = CreaSezione(
+                CreaRigaControllo(checkBox_ServitoConProdotti, "Aggiungere informazioni sui prodotti acquistati dal cliente dopo aver servito una prenotazione"),
+                CreaRigaControllo(checkBox_ServitoConPrezzi, "Aggiungere informazioni sui prezzi dei servizi dopo aver servito una prenotazione"),
+                CreaRigaControllo(checkBox_MostraRicercaPrenotazioni, "Mostra ricerca prenotazione"),
+                CreaRigaPicker(picker_servizioGettonato, "Servizio più gettonato\nAiuta l'algoritmo di Cutapp a riempire tutta la giornata lavorativa"),
+                CreaRigaControllo(checkBox_CancellarePrenotazioniServite, "Cancellare le prenotazioni servite"),
+                CreaRigaControllo(entry_NSlotMediamenteAffollato, "Numero di slot sotto il quale il cliente vedrà la dicitura 'Mediamente affollato' come giorno."),
+                CreaRigaControllo(entry_NSlotAffollato, "Numero di slot sotto il quale il cliente vedrà la dicitura 'Affollato' come giorno."));
+
+            var sezioneClienti = CreaSezione(
+                CreaRigaControllo(checkBox_AccettaClientiManualmente, "Accettare i clienti manualmente"),
+                CreaRigaControllo(checkBox_VerificaNumeroTelefonico, "Verifica numero telefonico con SMS e OTP"),
+                CreaRigaControllo(checkBox_MostrareTelefonoContatti, "Mostrare i contatti telefonici nell'app"),
+                CreaRigaControllo(checkBox_MostraDurataAppuntamenti, "Mostrare la durata della prenotazione"),
+                CreaRigaControllo(entry_giorniFuturiPrenotabili, "Giorni visibili nel calendario del cliente"),
+                CreaRigaControllo(entry_maxPrenotazioniUtente, "Numero massimo di prenotazioni attive per utente"),
+                CreaRigaControllo(checkBox_MostraSoloOraInizioSlotPrenotazioneCliente, "Mostra solo orario di inizio nelle prenotazioni del cliente"),
+                CreaRigaControllo(entry_MinutiDelayPrenotazioneGiornaliera, "Numero di minuti minimo entro cui non far prendere al cliente una prenotazione per lo stesso giorno"),
+                CreaRigaControllo(entry_MinutiMaxDisdettaPrenotazione, "Numero di minuti massimo entro cui un cliente può disdire l'appuntamento"),
+                CreaRigaPicker(picker_GraficaSceltaServizi, "Grafica scelta servizio"),
+                CreaRigaControllo(checkBox_RimuovereNotificaCiManchi, "Invio del messaggio 'Hey ci manchi' dopo un mese al cliente"));
+
+            var contenuto = new StackLayout
+            {
+                Padding = new Thickness(10),
+                Spacing = 10
+            };
+            contenuto.Children.Add(CreaTitolo("Operatori"));
+            contenuto.Children.Add(sezioneOperatori);
+            contenuto.Children.Add(CreaTitolo("Salone"));
+            contenuto.Children.Add(sezioneSalone);
+            contenuto.Children.Add(CreaTitolo("Clienti"));
+            contenuto.Children.Add(sezioneClienti);
+
+            ActivitySpinner = new ActivityIndicator
+            {
+                HeightRequest = 50,
+                WidthRequest = 50,
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center,
+                IsVisible = false,
+                IsRunning = true,
+                Color = Color.Red
+            };
+
+            var griglia = new Grid();
+            griglia.Children.Add(new ScrollView { Content = contenuto });
+            griglia.Children.Add(ActivitySpinner);
+
+            Content = griglia;
+        }
+
+        private static CheckBox CreaCheckBox()
+        {
+            return new CheckBox { Color = Color.Gray };
+        }
+
+        private static Entry CreaEntryNumerica()
+        {
+            return new Entry
+            {
+                WidthRequest = 70,
+                HorizontalTextAlignment = TextAlignment.Center,
+                Keyboard = Keyboard.Numeric
+            };
+        }
+
+        private static Label CreaTitolo(string testo)
+        {
+            return new Label
+            {
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
+                Text = testo
+            };
+        }
+
+        private static Label CreaEtichetta(string testo)
+        {
+            return new Label
+            {
+                Text = testo,
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                VerticalTextAlignment = TextAlignment.Center
+            };
+        }
+
+        /// <summary>
+        /// Each section is indented 20 units under its title.
+        /// </summary>
+        private static StackLayout CreaSezione(params View[] righe)
+        {
+            var sezione = new StackLayout { Margin = new Thickness(20, 0, 0, 0) };
+            foreach (var riga in righe)
+            {
+                sezione.Children.Add(riga);
+            }
+            return sezione;
+        }
+
+        /// <summary>
+        /// The control sits in an auto-sized column and the label fills the rest, so long label
+        /// texts wrap beside the control.
+        /// </summary>
+        private static Grid CreaRigaControllo(View controllo, string testo)
+        {
+            var riga = new Grid();
+            riga.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            riga.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            riga.Children.Add(controllo, 0, 0);
+            riga.Children.Add(CreaEtichetta(testo), 1, 0);
+            return riga;
+        }
+
+        /// <summary>
+        /// The label goes in the first row and the picker below it, so wide picker items get the
+        /// full row width.
+        /// </summary>
+        private static Grid CreaRigaPicker(Picker picker, string testo)
+        {
+            picker.Margin = new Thickness(20, 0);
+            picker.HorizontalTextAlignment = TextAlignment.Center;
+
+            var riga = new Grid();
+            riga.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            riga.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            riga.Children.Add(picker, 0, 1);
+            riga.Children.Add(CreaEtichetta(testo), 0, 0);
+            return riga;
         }
     }
 }

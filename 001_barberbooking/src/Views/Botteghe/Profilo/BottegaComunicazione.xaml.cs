@@ -70,7 +70,7 @@ namespace barberbooking.Views.Botteghe.Profilo
             InitializeComponent();
             picker_SMSBehaviour.ItemsSource = SMSBehaviourString;
             picker_SMSBehaviour.SelectedIndex = 0;
-            icona.Source = InfoPersonalizzata.GetSourceFotoPersonalizzate(FotoPersonalizzataModel.Tipo.Branco, true);
+            icona.Source = InfoPersonalizzata.GetSourceFotoPersonalizzate(FotoPersonalizzataModel.Tipo.Logo, true);
             operazioneInAtto = false;
             viewModel = new BottegaComunicazioneViewModel();
             BindingContext = viewModel;

@@ -19,7 +19,7 @@ namespace barberbooking.Views.Botteghe.Profilo
         {
             public ImageSource Icona
             {
-                get => InfoPersonalizzata.GetSourceFotoPersonalizzate(BarberBooking.Domain.JSONModel.FotoPersonalizzataModel.Tipo.Comunicazione, true);
+                get => InfoPersonalizzata.GetSourceFotoPersonalizzate(BarberBooking.Domain.JSONModel.FotoPersonalizzataModel.Tipo.Logo, true);
             }
         }
 

@@ -6,10 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 
-using BarberBooking.Domain.Extensions;
 using barberbooking.Models;
 using barberbooking.Services;
-using barberbooking.ViewModels.Calendario;
 namespace barberbooking.Views.Botteghe.Profilo
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,6 +1,3 @@
-using barberbooking.ViewModels.Botteghe;
-using barberbooking.ViewModels.Botteghe.Operatori;
-using barberbooking.ViewModels.Botteghe.Profilo;
 using Plugin.Calendars.Abstractions;
 using Xamarin.Essentials;
 using Xamarin.Forms;

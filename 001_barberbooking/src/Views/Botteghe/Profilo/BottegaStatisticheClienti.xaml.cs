@@ -86,7 +86,7 @@ namespace barberbooking.Views.Botteghe.Profilo
                         .Where(x => x.Username == utente.Username).FirstOrDefault();
                     // Usernames with no returned user, or whose user is not a cliente, are
                     // dropped, so a page can add fewer than ten rows.
-                    if (utenteSingolo != null && utenteSingolo.TipoUtente == BarberBooking.Domain.Models.TipoUtente.cliente)
+                    if (utenteSingolo != null && utenteSingolo.TipoUtente == BarberBooking.Domain.Models.TipoUtente.Cliente)
                     {
                         // The grouped totals are copied onto the user object because the row
                         // template binds Count and PrezzoTotale from it.

@@ -63,7 +63,7 @@ namespace barberbooking.Views.Botteghe.Profilo
             {
 
                 var content = await response.Content.ReadAsStringAsync();
-                statistiche = DeserializeJSON<List<Statistica>>(content);
+                statistiche = content.DeserializeJSON<List<Statistica>>();
 
                 // Clearing the context first makes the chart bindings re-read the view model even
                 // though it is the same instance.
