@@ -33,6 +33,7 @@ namespace Android.App
         static readonly HashSet<string> granted = new HashSet<string>();
 
         public Intent Intent { get; set; } = new Intent();
+        public Android.Views.Window Window { get; } = new Android.Views.Window();
         public ScreenOrientation RequestedOrientation { get; set; }
         public bool IsFinishing { get; private set; }
 
@@ -91,6 +92,8 @@ namespace Android.Content
         Context(Configuration configuration) => this.configuration = configuration;
 
         /// <summary>The app's private files folder (set by the device).</summary>
+        /// <summary>The app's package: here the namespace of the launched activity.</summary>
+        public string PackageName => GetType().Namespace?.ToLowerInvariant();
         public Java.IO.File FilesDir => new Java.IO.File(Android.OS.Environment.DataDirectory);
 
         public virtual Resources Resources => resources ??= new Resources(configuration);
@@ -187,7 +190,24 @@ namespace Android.Runtime
 
 namespace Android.Views
 {
-    public class View { }
+    public class View
+    {
+        public StatusBarVisibility SystemUiVisibility { get; set; }
+    }
+
+    public class Window
+    {
+        public Android.Graphics.Color StatusBarColor { get; private set; }
+
+        public View DecorView { get; } = new View();
+
+        public void SetStatusBarColor(Android.Graphics.Color color) => StatusBarColor = color;
+    }
+
+    public enum StatusBarVisibility { Visible = 0 }
+
+    [Flags]
+    public enum SystemUiFlags { Visible = 0, LightStatusBar = 0x2000 }
 }
 
 namespace Android.Widget

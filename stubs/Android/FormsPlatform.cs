@@ -434,3 +434,12 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 }
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public static class ColorExtensions
+    {
+        public static global::Android.Graphics.Color ToAndroid(this Color color) =>
+            new global::Android.Graphics.Color((int)(color.R * 255), (int)(color.G * 255), (int)(color.B * 255), (int)(color.A * 255));
+    }
+}
