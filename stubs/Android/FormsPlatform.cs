@@ -212,6 +212,15 @@ namespace Xamarin.Forms.Platform.Android
                 appeared.Add(page);
                 page.SendAppearing();
             }
+            // The views on screen get their platform too, and a page its layout at the screen's size.
+            foreach (var page in visible)
+            {
+                foreach (var view in ((IElementController)page).Descendants().OfType<VisualElement>())
+                    if (!view.IsPlatformEnabled)
+                        view.IsPlatformEnabled = true;
+                if (page.Bounds.Width <= 0)
+                    page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+            }
         }
     }
 
@@ -355,6 +364,9 @@ namespace Xamarin.Forms.Platform.Android
     sealed class LooperTicker : Ticker
     {
         bool enabled;
+
+        // A console draws no frames between screens: animations are off, as on a phone whose animator scale is 0, so they end at once.
+        public override bool SystemEnabled => false;
 
         protected override void EnableTimer()
         {

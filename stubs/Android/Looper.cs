@@ -78,7 +78,7 @@ namespace Android.OS
             }
         }
 
-        /// <summary>Runs after the queue empties, as a renderer's pass runs after the messages.</summary>
+        /// <summary>Runs after each message, as a renderer's pass runs before the messages that follow a change.</summary>
         public void AddIdleHandler(Action handler)
         {
             lock (gate)
@@ -124,13 +124,14 @@ namespace Android.OS
                             queue.Enqueue(delayed[0].action);
                             delayed.RemoveAt(0);
                         }
+                        // The renderer's pass comes before the next message, as Android's traversal does.
+                        if (idlePending)
+                            break;
                         if (queue.Count > 0)
                         {
                             action = queue.Dequeue();
                             break;
                         }
-                        if (idlePending)
-                            break;
                         Monitor.Wait(gate, delayed.Count > 0 ? (int)Math.Max(1, delayed[0].due - now) : Timeout.Infinite);
                     }
                     running = true;

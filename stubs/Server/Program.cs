@@ -38,7 +38,7 @@ namespace BarberBooking.Server
             Store.Carica(Path.Combine(AppContext.BaseDirectory, "seed.json"));
 
             // Images stored by the endpoints (Richiesta.SalvaImmagine), served back by name.
-            app.MapGet("/immagini/{**nome}", (string nome) =>
+            IResult Immagine(string nome)
             {
                 byte[] dati;
                 lock (Store.Lock)
@@ -48,7 +48,10 @@ namespace BarberBooking.Server
                 if (dati == null) return Results.NotFound();
                 bool png = dati.Length > 3 && dati[0] == 0x89 && dati[1] == 0x50;
                 return Results.File(dati, png ? "image/png" : "image/jpeg");
-            });
+            }
+            app.MapGet("/immagini/{**nome}", (string nome) => Immagine(nome));
+            // The storage the app reads the shop's custom pictures from (Constant.containerPersonalizzateUrl), on this host too.
+            app.MapGet("/personalizzate/{nome}", (string nome) => Immagine("personalizzate/" + nome));
 
             Home.Map(app);
             Utenti.Map(app);

@@ -74,7 +74,7 @@ namespace barberbooking.Models
 
         public static string proveAppleUrl = "https://test.booking.example/";
 
-        public static string archiviazioneUrl = "https://storage.booking.example/";
+        public static string archiviazioneUrl = System.Environment.GetEnvironmentVariable("BARBERBOOKING_URL") ?? "https://storage.booking.example/";
 
         /// <summary>
         /// Built from archiviazioneUrl, not baseurl; images are read from storage rather than the

@@ -1,8 +1,10 @@
+using barberbooking.Popup;
 using barberbooking.Views.Clienti;
 using BarberBooking.Domain.Models;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -103,6 +105,27 @@ namespace barberbooking.Views
             // The call button starts hidden in the XAML and is shown only to barbers and owners.
             if (App.Utente.TipoUtente == TipoUtente.Barbiere || App.Utente.TipoUtente == TipoUtente.Bottega)
                 ButtonChiama.IsVisible = true;
+
+            // The shop edits the booked services and their prices by tapping them.
+            if (App.Utente.TipoUtente == TipoUtente.Bottega)
+            {
+                TapGestureRecognizer tapServizi = new TapGestureRecognizer();
+                tapServizi.Tapped += ModificaServizi_Tapped;
+                SpanServizio.GestureRecognizers.Add(tapServizi);
+            }
+        }
+
+        async void ModificaServizi_Tapped(object sender, EventArgs e)
+        {
+            // Annulla restores the services in the popup itself; only Conferma (true) saves them.
+            if (!(await Navigation.ShowPopupAsync(new PopupModificaServiziPrenotati(slotPrenotazione)) is bool conferma && conferma))
+                return;
+
+            HttpResponseMessage response = await App.RestService.ModificaPrenotazioneServizi(slotPrenotazione);
+            if (response.IsSuccessStatusCode)
+                SpanServizio.Text = slotPrenotazione.ServiziPrenotatiString;
+            else
+                await DisplayAlert("Attenzione!", "Qualcosa è andato storto", "Ok");
         }
 
         async void OnChiama(System.Object sender, System.EventArgs e)

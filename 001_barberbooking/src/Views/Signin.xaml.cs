@@ -106,7 +106,7 @@ namespace barberbooking.Views
                 await DisplayAlert("Attenzione", "Inserisci un indirizzo mail valido!", "Ok");
                 return;
             }
-            if (!usernameRegex.IsMatch(Entry_Username.Text))
+            if (!Regex.IsMatch(Entry_Prefisso.Text.Trim(), "^[0-9]{1,4}$"))
             {
                 await DisplayAlert("Attenzione", "Il prefisso telefonico deve essere valido!", "Ok");
                 return;

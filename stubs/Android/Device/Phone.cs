@@ -328,7 +328,7 @@ namespace AndroidDevice
             if (Modal(out string busy))
                 return busy;
             Split(argument, out string target, out string value);
-            var found = Find(target, out string error);
+            var found = Find(target, out string error, null, s => s.Element is InputView);
             if (found == null)
                 return error;
             if (!(found.Element is InputView input))
@@ -357,7 +357,7 @@ namespace AndroidDevice
                 if (Modal(out string busy))
                     return busy;
                 Split(argument, out string target, out value);
-                var found = Find(target, out string error);
+                var found = Find(target, out string error, null, s => s.Element is Picker);
                 if (found == null)
                     return error;
                 picker = found.Element as Picker;
@@ -381,7 +381,7 @@ namespace AndroidDevice
             if (Modal(out string busy))
                 return busy;
             Split(argument, out string target, out string value);
-            var found = Find(target, out string error);
+            var found = Find(target, out string error, null, s => s.Element is CheckBox || s.Element is Switch);
             if (found == null)
                 return error;
             bool? on = value == "" ? (bool?)null : value.Equals("on", StringComparison.OrdinalIgnoreCase) || value.Equals("true", StringComparison.OrdinalIgnoreCase) || value == "x";
@@ -408,7 +408,7 @@ namespace AndroidDevice
                 if (Modal(out string busy))
                     return busy;
                 Split(argument, out string target, out value);
-                var found = Find(target, out string error);
+                var found = Find(target, out string error, null, s => s.Element is DatePicker);
                 if (found == null)
                     return error;
                 picker = found.Element as DatePicker;
@@ -419,6 +419,8 @@ namespace AndroidDevice
                 return "a date is YYYY-MM-DD";
             if (date < picker.MinimumDate.Date || date > picker.MaximumDate.Date)
                 return "the picker takes dates from " + AndroidDevice.Screen.DateText(picker.MinimumDate) + " to " + AndroidDevice.Screen.DateText(picker.MaximumDate);
+            // Touched and chosen: the picker takes the focus and gives it up, as its dialog opens and closes.
+            Focus(picker, true);
             picker.Date = date;
             Close(picker);
             return null;
@@ -433,7 +435,7 @@ namespace AndroidDevice
                 if (Modal(out string busy))
                     return busy;
                 Split(argument, out string target, out value);
-                var found = Find(target, out string error);
+                var found = Find(target, out string error, null, s => s.Element is TimePicker);
                 if (found == null)
                     return error;
                 picker = found.Element as TimePicker;
@@ -573,7 +575,8 @@ namespace AndroidDevice
             return null;
         }
 
-        // push TITLE|BODY, or push KEY=VALUE|KEY=VALUE: a push message with that data reaches the app.
+        // push TITLE|BODY, or push KEY=VALUE|KEY=VALUE: a push message with that data reaches the app
+        // (TITLE and BODY under the keys the app's back-end sends them in: "titolo" and "corpo").
         string Push(string argument)
         {
             var data = new Dictionary<string, object>();
@@ -584,7 +587,7 @@ namespace AndroidDevice
                 if (equals > 0)
                     data[parts[i].Substring(0, equals).Trim()] = parts[i].Substring(equals + 1).Trim();
                 else
-                    data[i == 0 ? "title" : "body"] = parts[i].Trim();
+                    data[i == 0 ? "titolo" : "corpo"] = parts[i].Trim();
             }
             Plugin.FirebasePushNotification.FirebasePushNotificationManager.ReceiveMessage(data);
             return null;
@@ -673,9 +676,9 @@ namespace AndroidDevice
         /// <summary>
         /// Finds what TARGET names: an x:Name, a text, a placeholder, a title; "ROW > TARGET" looks inside
         /// the row whose text holds ROW; "TARGET#N" takes the N-th match. Exact matches come first, then
-        /// beginnings, then any part of the text.
+        /// beginnings, then any part of the text. A command that sets a control looks only at controls of its kind.
         /// </summary>
-        Shown Find(string target, out string error, Func<Shown, bool> filter = null)
+        Shown Find(string target, out string error, Func<Shown, bool> filter = null, Func<Shown, bool> kind = null)
         {
             error = null;
             IEnumerable<Shown> candidates = screen.Touchable.Where(s => s.Keys.Length > 0);
@@ -701,7 +704,7 @@ namespace AndroidDevice
                 nth = n;
                 target = target.Substring(0, hash).Trim();
             }
-            var list = candidates.ToList();
+            var list = candidates.Where(kind ?? (s => true)).ToList();
             foreach (var test in new Func<string, bool>[] { k => Matches(k, target), k => k.StartsWith(target, StringComparison.OrdinalIgnoreCase), k => Contains(k, target) })
             {
                 // Views before whole rows: a touch lands on a view, and reaches its row from there.
@@ -731,10 +734,12 @@ namespace AndroidDevice
         static void Split(string argument, out string target, out string value)
         {
             int equals = argument.IndexOf(" = ", StringComparison.Ordinal);
+            if (equals < 0 && argument.EndsWith(" =", StringComparison.Ordinal))
+                equals = argument.Length - 2;   // "TARGET =": an empty value (the line's end is trimmed)
             if (equals >= 0)
             {
                 target = argument.Substring(0, equals).Trim();
-                value = argument.Substring(equals + 3);
+                value = equals + 3 <= argument.Length ? argument.Substring(equals + 3) : "";
                 return;
             }
             int space = argument.IndexOf(' ');

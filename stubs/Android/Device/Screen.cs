@@ -117,7 +117,7 @@ namespace AndroidDevice
         void Print(List<Shown> views)
         {
             foreach (var shown in views)
-                if (shown.Row == null)
+                if (shown.Row == null && shown.Line != null)
                     text.AppendLine("  " + shown.Line);
         }
 
@@ -183,7 +183,7 @@ namespace AndroidDevice
                     Add(into, row, imageButton, "[" + imageName + "]" + Disabled(imageButton), Name(imageButton), ImageName(imageButton.Source), imageName);
                     return;
                 case Entry entry:
-                    Add(into, row, entry, Field(entry, entry.IsPassword ? Quote(new string('•', (entry.Text ?? "").Length)) : Quote(entry.Text), entry.Placeholder), Name(entry), entry.Placeholder);
+                    Add(into, row, entry, Field(entry, entry.IsPassword ? Quote(new string('•', (entry.Text ?? "").Length)) : Quote(entry.Text), entry.Placeholder), Named(entry).Append(entry.Placeholder).ToArray());
                     return;
                 case Editor editor:
                     Add(into, row, editor, Field(editor, Quote(editor.Text), editor.Placeholder), Name(editor), editor.Placeholder);
@@ -193,19 +193,25 @@ namespace AndroidDevice
                     return;
                 case Picker picker:
                     string selected = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? "«" + picker.Items[picker.SelectedIndex] + "»" : "«»";
-                    Add(into, row, picker, Field(picker, selected, picker.Title) + " {" + string.Join(" | ", picker.Items) + "}", Name(picker), picker.Title);
+                    Add(into, row, picker, Field(picker, selected, picker.Title) + " {" + string.Join(" | ", picker.Items) + "}", Named(picker).Append(picker.Title).ToArray());
                     return;
                 case DatePicker date:
                     Add(into, row, date, Field(date, date.Date.ToString("yyyy-MM-dd"), null), Name(date));
                     return;
                 case TimePicker time:
-                    Add(into, row, time, Field(time, time.Time.ToString(@"hh\:mm"), null), Name(time));
+                    Add(into, row, time, Field(time, time.Time.ToString(@"hh\:mm"), null), Name(time), time.Time.ToString(@"hh\:mm"));
                     return;
                 case Switch toggle:
-                    Add(into, row, toggle, Field(toggle, toggle.IsToggled ? "on" : "off", null), Name(toggle));
+                    Add(into, row, toggle, Field(toggle, toggle.IsToggled ? "on" : "off", null), Named(toggle));
                     return;
                 case CheckBox check:
-                    Add(into, row, check, Field(check, check.IsChecked ? "[x]" : "[ ]", null), Name(check));
+                    Add(into, row, check, Field(check, check.IsChecked ? "[x]" : "[ ]", null), Named(check));
+                    return;
+                case Stepper stepper:
+                    // Its two buttons: tap - or + (the N-th stepper's: -#N, +#N).
+                    Add(into, row, stepper, Field(stepper, "[-] " + stepper.Value + " [+]", null), Named(stepper));
+                    into.Add(new Shown { Element = stepper, Keys = new[] { "-", "−" }, Row = row, Tap = () => stepper.Value -= stepper.Increment });
+                    into.Add(new Shown { Element = stepper, Keys = new[] { "+" }, Row = row, Tap = () => stepper.Value += stepper.Increment });
                     return;
                 case ActivityIndicator spinner:
                     if (spinner.IsRunning)
@@ -333,7 +339,7 @@ namespace AndroidDevice
         // A list's heading line: its name and how many rows it has.
         void AddList(List<Shown> into, Element list, int count)
         {
-            into.Add(new Shown { Element = list, Keys = new[] { Name(list) }, Line = (Name(list) ?? "list") + ": " + (count == 0 ? "(empty)" : count + (count == 1 ? " row" : " rows")) });
+            into.Add(new Shown { Element = list, Keys = new[] { Name(list) }.Where(k => k != null).ToArray(), Line = (Name(list) ?? "list") + ": " + (count == 0 ? "(empty)" : count + (count == 1 ? " row" : " rows")) });
         }
 
         void AddRow(List<Shown> into, Element owner, int index, object item, object rowElement)
@@ -353,7 +359,7 @@ namespace AndroidDevice
                     Walk(element, row.Parts, row);
                     break;
             }
-            string line = string.Join(" · ", row.Parts.Select(p => p.Line));
+            string line = string.Join(" · ", row.Parts.Select(p => p.Line).Where(l => l != null));
             row.Line = "  - " + (line.Length > 0 ? line : item?.ToString() ?? "");
             row.Keys = new[] { line };
             into.Add(row);
@@ -371,6 +377,10 @@ namespace AndroidDevice
         static string Quote(string value) => "\"" + (value ?? "") + "\"";
 
         public static string Name(Element element) => string.IsNullOrEmpty(element?.StyleId) ? null : element.StyleId;
+
+        // A control with no name is known by the labels beside it in its layout, as the user reads them.
+        static string[] Named(View view) => Name(view) != null ? new[] { Name(view) }
+            : view.Parent is Layout<View> layout ? layout.Children.OfType<Label>().Select(LabelText).Where(t => !string.IsNullOrWhiteSpace(t)).ToArray() : new string[0];
 
         static string ImageName(ImageSource source) => (source as FileImageSource)?.File ?? (source as UriImageSource)?.Uri?.ToString();
 
@@ -408,7 +418,7 @@ namespace AndroidDevice
                     var children = grid.Children.ToList();
                     int at = children.IndexOf(next);
                     for (int i = children.Count - 1; i >= 0; i--)
-                        if (i != at && children[i].IsVisible && !children[i].InputTransparent && Overlap(children[i], next))
+                        if (i != at && children[i].IsVisible && !children[i].InputTransparent && Overlap(children[i], next) && (i < at || Fills(children[i])))
                             (i > at ? over : under).Add(children[i]);
                 }
                 var hit = over.FirstOrDefault(HasTap) ?? Dispatch(path, level + 1) ?? under.FirstOrDefault(HasTap);
@@ -417,6 +427,9 @@ namespace AndroidDevice
             }
             return HasTap(node) ? node : null;
         }
+
+        // A view aligned to a side of its cell (a floating button in a corner) lies over only part of what is under it.
+        static bool Fills(View view) => view.HorizontalOptions.Alignment == LayoutAlignment.Fill && view.VerticalOptions.Alignment == LayoutAlignment.Fill;
 
         static bool HasTap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 

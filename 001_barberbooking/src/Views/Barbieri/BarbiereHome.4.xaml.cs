@@ -184,6 +184,7 @@ namespace barberbooking.Views.Barbieri
                 // implicitly by the column indexes set below.
                 actions.RowDefinitions.Add(new RowDefinition { Height = new GridLength(30) });
                 actions.RowDefinitions.Add(new RowDefinition { Height = new GridLength(30) });
+                actions.RowDefinitions.Add(new RowDefinition { Height = new GridLength(30) });
 
                 // No column is set, so this button stays in column 0.
                 var chiamaButton = CreateActionButton("Chiama", root.OnChiama);
@@ -203,6 +204,12 @@ namespace barberbooking.Views.Barbieri
                 Grid.SetColumnSpan(spostaButton, 3);
                 spostaButton.HorizontalOptions = LayoutOptions.FillAndExpand;
                 actions.Children.Add(spostaButton);
+
+                // Info opens the booking's detail page (OnInfo) on a third full-width row.
+                var infoButton = CreateActionButton("Info", root.OnInfo);
+                Grid.SetRow(infoButton, 2);
+                Grid.SetColumnSpan(infoButton, 3);
+                actions.Children.Add(infoButton);
 
                 content.Children.Add(actions);
 

@@ -568,6 +568,11 @@ namespace barberbooking.Views.Barbieri
             await Navigation.PushAsync(new CodePage(this.data));
         }
 
+        private async void ButtonSlotGiorno_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new BarbiereSlotGiorno(this.data));
+        }
+
         private async void ButtonFrameData_Tapped(object sender, EventArgs e)
         {
             // The day buttons carry their DateTime as CommandParameter. These come from the strip,

@@ -29,6 +29,9 @@ public partial class BottegaHome : ContentPage
 
         var orari = App.Bottega.GetOrari(data.Date);
 
+        frameServiTutto.IsVisible = false;
+        frameGuardaStatistiche.IsVisible = false;
+
         if (orari == null)
         {
             gridCalendario.RowDefinitions.Clear();
@@ -76,9 +79,6 @@ public partial class BottegaHome : ContentPage
             }
 
         }
-
-        frameServiTutto.IsVisible = false;
-        frameGuardaStatistiche.IsVisible = false;
 
         // The "serve all" or statistics button shows only for past days, or for today once the
         // last time has passed. Serve all takes priority when the day still has appointments.
@@ -475,6 +475,11 @@ public partial class BottegaHome : ContentPage
                 break;
             case HttpStatusCode.OK:
                 {
+                    // The third booking served in a session asks a shop that has not answered yet
+                    // to rate the app.
+                    if (++contatoreRecensisci == 3 && !App.DBService.GetRecensito())
+                        Navigation.ShowPopup(new Popup.PopupRecensione());
+
                     var responseObject = Models.Utili.DeserializeJSON<barberbooking.DomainStandard.JSONModel.CheckoutPrenotazioneResponseModel>(await result.Content.ReadAsStringAsync());
 
                     string text = "";

@@ -136,6 +136,11 @@ namespace barberbooking.Views.Botteghe
             await Navigation.PushAsync(new CodePage(data));
         }
 
+        private async void ButtonSlotGiorno_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new BottegaSlotGiorno(data));
+        }
+
         private async void NewPostClicked(object sender, EventArgs e)
         {
             try

@@ -565,6 +565,7 @@ namespace barberbooking.Views.Botteghe
             var gridPulsanti = new Grid();
             gridPulsanti.RowDefinitions.Add(new RowDefinition { Height = 30 });
             gridPulsanti.RowDefinitions.Add(new RowDefinition { Height = 30 });
+            gridPulsanti.RowDefinitions.Add(new RowDefinition { Height = 30 });
 
             // No column is set, so Chiama sits in column 0 of the first row; Servito and Disdici
             // fill columns 1 and 2.
@@ -586,6 +587,12 @@ namespace barberbooking.Views.Botteghe
             // width of the grid.
             Grid.SetColumnSpan(buttonSposta, 3);
             gridPulsanti.Children.Add(buttonSposta);
+
+            // Info opens the booking's detail page (OnInfo) on a third full-width row.
+            var buttonInfo = CreaPulsante("Info", OnInfo);
+            Grid.SetRow(buttonInfo, 2);
+            Grid.SetColumnSpan(buttonInfo, 3);
+            gridPulsanti.Children.Add(buttonInfo);
 
             var stackPrincipale = new StackLayout { Orientation = StackOrientation.Vertical };
             stackPrincipale.Children.Add(gridIntestazione);

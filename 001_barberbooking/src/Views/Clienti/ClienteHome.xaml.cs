@@ -187,16 +187,16 @@ namespace barberbooking.Views.Clienti
                 {
                     // Any platform other than iOS and Android opens nothing on a pin tap.
                     await Launcher.OpenAsync("http://maps.apple.com/?q=" + 
-                        _bottega.CoordinateInMappa.Latitudine.ToString() + "," + 
-                        _bottega.CoordinateInMappa.Longitudine.ToString());
+                        _bottega.CoordinateInMappa.Latitudine.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + 
+                        _bottega.CoordinateInMappa.Longitudine.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 }
                 else if (Device.RuntimePlatform == "Android")
                 {
                     // On Android the geo URI centres on the coordinates and searches for
                     // StringaRicerca, falling back to "address, city" when it is empty or null.
                     await Launcher.OpenAsync("geo:" +
-                        _bottega.CoordinateInMappa.Latitudine.ToString() + "," +
-                        _bottega.CoordinateInMappa.Longitudine.ToString() + "?q=" + 
+                        _bottega.CoordinateInMappa.Latitudine.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+                        _bottega.CoordinateInMappa.Longitudine.ToString(System.Globalization.CultureInfo.InvariantCulture) + "?q=" + 
                         (string.IsNullOrEmpty(_bottega.CoordinateInMappa.StringaRicerca) ? 
                         $"{_utenteBottega.Indirizzo}, {_utenteBottega.Citta}" : 
                         _bottega.CoordinateInMappa.StringaRicerca));
@@ -300,6 +300,15 @@ namespace barberbooking.Views.Clienti
             {
                 postsCollectionView.Add(posts[i]);
             }
+        }
+
+        /// <summary>
+        /// The salon's name opens its profile, where the client can also book ("Prenota!").
+        /// </summary>
+        void NomeNegozio_Tapped(object sender, EventArgs e)
+        {
+            if (_bottega != null)
+                Navigation.PushAsync(new Botteghe.BottegaProfilo(_utenteBottega, _bottega));
         }
 
         void TapGestureRecognizerAltro_Tapped(object sender, EventArgs e)

@@ -158,6 +158,8 @@ namespace barberbooking.Views.Clienti
             }
             labelMessaggi.Text = string.Join(Environment.NewLine, messaggi);
             labelMessaggi.IsVisible = messaggi.Count > 0;
+            // A full day: the client may wait in the queue for it (CodaPage).
+            buttonCoda.IsVisible = cliente;
 
             ActivitySpinner.IsVisible = false;
         }
@@ -187,6 +189,16 @@ namespace barberbooking.Views.Clienti
 
             _giorno = giorno;
             CaricaSlots();
+        }
+
+        /// <summary>
+        /// Queues the client for the day with any operator, for as long as the longest operator
+        /// takes for the chosen services.
+        /// </summary>
+        private async void ButtonCoda_Clicked(object sender, EventArgs e)
+        {
+            int minuti = _servizi.Values.Sum(x => x.BarbieriTempoMinuti.Values.DefaultIfEmpty(0).Max());
+            await Navigation.PushAsync(new CodaPage(null, minuti, _giorno));
         }
 
         private async void Slot_Tapped(object sender, EventArgs e)

@@ -10,6 +10,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -106,6 +107,7 @@ public partial class ClienteProfilo : ContentPage
 			PasswordBottega.IsVisible = true;
 			ButtonEliminaCliente.IsVisible = true;
 			ButtonStoricoCliente.IsVisible = true;
+			ButtonProdottiCliente.IsVisible = true;
 			buttonAddGiornoSaltato.IsVisible = true;
 			buttonSalvaGiornoSaltato.IsVisible = true;
 			buttonModificaPuntiFedelta.IsVisible = true;
@@ -296,6 +298,18 @@ public partial class ClienteProfilo : ContentPage
 		string storico = statistiche.Count == 0 ? "Nessun appuntamento servito." : string.Join(Environment.NewLine,
 			statistiche.OrderByDescending(x => x.OraInizio).Select(x => x.OraInizio.ToString("dd/MM/yyyy") + " " + x.NomeServizio + " " + x.Prezzo + "€"));
 		await DisplayAlert("Storico " + _utente.NomeCompleto, storico, "Ok");
+	}
+
+	/// <summary>
+	/// Products the client bought, on a day of the shop's choice (PopupAddStatisticaProdotti).
+	/// </summary>
+	private async void ProdottiCliente_Clicked(object sender, EventArgs e)
+	{
+		object esito = await Navigation.ShowPopupAsync(new Popup.PopupAddStatisticaProdotti(App.Bottega.Username, _utente.Username));
+		if (esito is Popup.PopupAddStatisticaProdotti.TipoRitorno.ProdottoInserito)
+			await DisplayAlert("Fatto!", "I prodotti acquistati sono stati registrati.", "Ok");
+		else if (esito is Popup.PopupAddStatisticaProdotti.TipoRitorno.Errore || esito is Popup.PopupAddStatisticaProdotti.TipoRitorno.ErroreScaricaProdotti)
+			await DisplayAlert("Attenzione", "Qualcosa è andata storto!", "Ok");
 	}
 
 	private async void frameTelefono_Clicked(object sender, EventArgs e)

@@ -1,4 +1,3 @@
-using System;
 using barberbooking.Data;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -13,7 +12,7 @@ namespace barberbooking.Droid
     {
         public void RateApp()
         {
-            Launcher.OpenAsync(new Uri("market://details?id=" + Android.App.Application.Context.PackageName));
+            Launcher.OpenAsync("market://details?id=" + Android.App.Application.Context.PackageName);
         }
     }
 }
