@@ -70,9 +70,15 @@ namespace BarberBooking.Tests
             server.DisposeAsync().AsTask().GetAwaiter().GetResult();
         }
 
-        // App.DBService is opened once per process: a new phone gets its own database, as a new install would.
+        // App.DBService is opened once per process: a new phone gets its own database, as a new install would,
+        // and none of the previous phone's session.
         static void NuovoDatabase(string dati)
         {
+            barberbooking.App.Utente = null;
+            barberbooking.App.Bottega = null;
+            barberbooking.App.Barbiere = null;
+            barberbooking.App.Cliente = null;
+            barberbooking.App.Token = null;
             Android.OS.Environment.DataDirectory = dati;
             var connessione = typeof(barberbooking.Services.DBService).GetField("dBConnection", BindingFlags.NonPublic | BindingFlags.Instance);
             connessione.SetValue(barberbooking.App.DBService, connessione.GetValue(new barberbooking.Services.DBService()));
