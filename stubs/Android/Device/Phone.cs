@@ -399,22 +399,28 @@ namespace AndroidDevice
             return "'" + target + "' is not a check box or a switch";
         }
 
+        // The picker a date or time goes to: the one the app has open, else the one the argument names.
+        string PickerFor<T>(string argument, string kind, out T picker, out string value) where T : View
+        {
+            picker = openPickers.LastOrDefault() as T;
+            value = argument;
+            if (picker != null)
+                return null;
+            if (Modal(out string busy))
+                return busy;
+            Split(argument, out string target, out value);
+            var found = Find(target, out string error, null, s => s.Element is T);
+            if (found == null)
+                return error;
+            picker = found.Element as T;
+            return picker == null ? "'" + target + "' is not a " + kind + " picker" : null;
+        }
+
         string Date(string argument)
         {
-            DatePicker picker = openPickers.LastOrDefault() as DatePicker;
-            string value = argument;
-            if (picker == null)
-            {
-                if (Modal(out string busy))
-                    return busy;
-                Split(argument, out string target, out value);
-                var found = Find(target, out string error, null, s => s.Element is DatePicker);
-                if (found == null)
-                    return error;
-                picker = found.Element as DatePicker;
-                if (picker == null)
-                    return "'" + target + "' is not a date picker";
-            }
+            string error = PickerFor(argument, "date", out DatePicker picker, out string value);
+            if (error != null)
+                return error;
             if (!DateTime.TryParseExact(value, new[] { "yyyy-MM-dd", "dd/MM/yyyy", "d/M/yyyy" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
                 return "a date is YYYY-MM-DD";
             if (date < picker.MinimumDate.Date || date > picker.MaximumDate.Date)
@@ -428,20 +434,9 @@ namespace AndroidDevice
 
         string Time(string argument)
         {
-            TimePicker picker = openPickers.LastOrDefault() as TimePicker;
-            string value = argument;
-            if (picker == null)
-            {
-                if (Modal(out string busy))
-                    return busy;
-                Split(argument, out string target, out value);
-                var found = Find(target, out string error, null, s => s.Element is TimePicker);
-                if (found == null)
-                    return error;
-                picker = found.Element as TimePicker;
-                if (picker == null)
-                    return "'" + target + "' is not a time picker";
-            }
+            string error = PickerFor(argument, "time", out TimePicker picker, out string value);
+            if (error != null)
+                return error;
             if (!TimeSpan.TryParseExact(value, new[] { @"h\:mm", @"hh\:mm" }, CultureInfo.InvariantCulture, out var time))
                 return "a time is HH:MM";
             picker.Time = time;
