@@ -39,8 +39,7 @@ namespace Plugin.FirebasePushNotification
     /// </summary>
     public class FirebasePushNotificationManager : IFirebasePushNotification
     {
-        static readonly string TokenFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create),
-            "Plugin.FirebasePushNotification", "token");
+        static string TokenFile => Path.Combine(global::Android.App.Application.Context.FilesDir.AbsolutePath, "Plugin.FirebasePushNotification", "token");
 
         public event EventHandler<FirebasePushNotificationTokenEventArgs> OnTokenRefresh;
         public event EventHandler<FirebasePushNotificationDataEventArgs> OnNotificationReceived;

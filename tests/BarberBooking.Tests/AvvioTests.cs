@@ -2,7 +2,7 @@ using Xunit;
 
 namespace BarberBooking.Tests
 {
-    // The start (issue 7): MainActivity on the phone runs the app against the back-end replacement.
+    // The start: MainActivity on the phone runs the app against the back-end replacement.
     [Collection("Telefono")]
     public class AvvioTests
     {

@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using AndroidDevice;
 using BarberBooking.Domain.Models;
 using BarberBooking.Server;
@@ -16,7 +17,7 @@ using Xunit;
 
 namespace BarberBooking.Tests
 {
-    // The start, login, sign-up and the common pages (issue 12: S1-S10, N1-N9), from the program's start on the phone.
+    // The start, login, sign-up and the common pages (S1-S10, N1-N9), from the program's start on the phone.
     [Collection("Telefono")]
     public class JobsAvvioComuniTests
     {
@@ -140,7 +141,10 @@ namespace BarberBooking.Tests
                 string s = phone.Screen;
                 Assert.Contains("== SearchBottega ==", s);
                 Assert.Contains("Listview: (empty)", s);
-                // only women's salons at first; all of them once asked, then searched by city
+                // only women's salons at first, whatever the city searched; all of them once asked
+                phone.Run("type Searchbar = Milano");
+                Thread.Sleep(2500); // the page's 2-second timer runs the search
+                Assert.Contains("Listview: (empty)", phone.Run("show"));
                 Assert.Contains("Salone Esempio · Milano", phone.Run("tap Clicca qui"));
                 phone.Run("type Searchbar = Torino");
                 phone.WaitFor("Listview: (empty)");

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BarberBooking.Tests
 {
-    // The barber's jobs (O1-O13, issue 16), from the start as mario_barbiere, on the device against the server.
+    // The barber's jobs (O1-O13), from the start as mario_barbiere, on the device against the server.
     [Collection("Telefono")]
     public class JobsBarbiereTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BarberBooking.Tests
 {
-    // The shop's day (issue 14, B1-B25): logged in as the seeded shop, every job from the start of the app.
+    // The shop's day (B1-B25): logged in as the seeded shop, every job from the start of the app.
     [Collection("Telefono")]
     public class JobsBottegaGiornoTests
     {

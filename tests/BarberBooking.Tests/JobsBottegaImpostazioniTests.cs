@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BarberBooking.Tests
 {
-    // The shop's settings jobs (B26-B49, issue 15): salone_esempio from the start, through the Impostazioni tab,
+    // The shop's settings jobs (B26-B49): salone_esempio from the start, through the Impostazioni tab,
     // on the device against the server.
     [Collection("Telefono")]
     public class JobsBottegaImpostazioniTests

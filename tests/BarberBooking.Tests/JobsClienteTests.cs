@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BarberBooking.Tests
 {
-    // The client's jobs C1-C18 (issue 13): the seeded client marco_cliente, or a client just signed up,
+    // The client's jobs C1-C18: the seeded client marco_cliente, or a client just signed up,
     // from the start on the phone against the server.
     [Collection("Telefono")]
     public class JobsClienteTests
@@ -136,6 +136,13 @@ namespace BarberBooking.Tests
                 Assert.Contains("listView: 2 rows", s);
                 Assert.Matches("Servizi:  · (Barba & Taglio|Taglio & Barba)", s);
                 SulServer(db => Assert.Equal(2, db.Prenotazioni.Count(x => x.ClienteUsername == "marco_cliente")));
+
+                // At the shop's maximum of bookings the day still shows its free times; the booking is refused.
+                SulServer(db => Salone(db).Settings.MaxPrenotazioniUtente = 2);
+                t.Esegui("tab Prenota", "tap Prosegui");
+                ScegliGiorno(t);
+                t.Esegui("tap " + Orari(t.Phone.Screen).First().Orario);
+                Assert.Contains("Hai raggiunto il massimo numero di prenotazioni effettuabili.", t.Esegui("tap Prenota l'appuntamento"));
             }
         }
 

@@ -6,7 +6,7 @@ using static BarberBooking.Tests.JobsBarbiereTests;
 
 namespace BarberBooking.Tests
 {
-    // The rules the barber's jobs rest on (issue 16): the shop chosen for "+", periodic occurrences
+    // The rules the barber's jobs rest on: the shop chosen for "+", periodic occurrences
     // served and cancelled on their own day, job offers shown only to a barber with no shop.
     [Collection("Telefono")]
     public class RegoleBarbiereTests

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BarberBooking.Tests
 {
-    // The rules the shop's day rests on (issue 14): the Home's calendar grid, the checkout pages' checks, the special hours' overlap check.
+    // The rules the shop's day rests on: the Home's calendar grid, the checkout pages' checks, the special hours' overlap check.
     [Collection("Telefono")]
     public class RegoleBottegaGiornoTests
     {

@@ -8,7 +8,7 @@ using static BarberBooking.Tests.JobsBottegaImpostazioniTests;
 
 namespace BarberBooking.Tests
 {
-    // The rules the shop's settings jobs rest on (issue 15): the service and product pages' checks, the holidays'
+    // The rules the shop's settings jobs rest on: the service and product pages' checks, the holidays'
     // date checks, the periodic appointment's checks and the settings' thresholds.
     [Collection("Telefono")]
     public class RegoleBottegaImpostazioniTests

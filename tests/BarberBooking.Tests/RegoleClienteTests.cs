@@ -12,7 +12,7 @@ using static BarberBooking.Tests.JobsClienteTests;
 
 namespace BarberBooking.Tests
 {
-    // The rules the client's jobs rest on (issue 13): the booking flow's checks, the reminder times
+    // The rules the client's jobs rest on: the booking flow's checks, the reminder times
     // LocalNotificationService works out and the event CalendarService adds.
     [Collection("Telefono")]
     public class RegoleClienteTests

@@ -15,7 +15,7 @@ using Application = Xamarin.Forms.Application;
 
 namespace BarberBooking.Tests
 {
-    // The rules the start and common jobs rest on (issue 12): RestService's status handling and X-Token,
+    // The rules the start and common jobs rest on: RestService's status handling and X-Token,
     // App's version check, Utili's JSON and DBService's saved user. They run in the app on the phone.
     [Collection("Telefono")]
     public class RegoleServiziTests

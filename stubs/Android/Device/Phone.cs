@@ -472,7 +472,12 @@ namespace AndroidDevice
                 return "'" + target + "' is not in a list that can be reordered";
             int targetIndex;
             if (int.TryParse(to, out int position))
+            {
+                int rows = screen.Touchable.Count(s => s.RowOwner == row.RowOwner);
+                if (position < 1 || position > rows)
+                    return "no position " + position + " in the list: 1 to " + rows;
                 targetIndex = position - 1;
+            }
             else
             {
                 var other = Find(to, out error, s => s.RowOwner == row.RowOwner || s.Row?.RowOwner == row.RowOwner);
@@ -574,7 +579,7 @@ namespace AndroidDevice
         // (TITLE and BODY under the keys the app's back-end sends them in: "titolo" and "corpo").
         string Push(string argument)
         {
-            var data = new Dictionary<string, object>();
+            var data = new Dictionary<string, object> { ["titolo"] = "", ["corpo"] = "" };
             var parts = argument.Split('|');
             for (int i = 0; i < parts.Length; i++)
             {

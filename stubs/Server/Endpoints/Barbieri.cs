@@ -1,4 +1,4 @@
-// Stand-in for the app's back-end: staff: barbers, hiring, firing, operators' order (part 2, WP6: items 67-69, 86, 88-90).
+// Stand-in for the app's back-end: staff: barbers, hiring, firing, operators' order.
 using System;
 using System.Linq;
 using BarberBooking.Domain.JSONModel;

@@ -1,4 +1,4 @@
-// Stand-in for the app's back-end: shop profile, settings, payments, bans, services, products, personalised shop (part 2, WP2: items 15-34, 116, 117).
+// Stand-in for the app's back-end: shop profile, settings, payments, bans, services, products, personalised shop.
 using System.Collections.Generic;
 using System.Linq;
 using barberbooking.DomainStandard.JSONModel;
@@ -124,7 +124,7 @@ namespace BarberBooking.Server
                 return Api.Ok();
             });
 
-            // Add or edit: an edited service keeps its place, a new one goes last. A photo sent along is stored.
+            // Add or edit: an edited service keeps its place, a new one goes last. A photo sent along is stored; an edit without one keeps the stored photo.
             Api.Protetto(app, "POST", "/botteghe/servizioTempi", r =>
             {
                 var bottega = Propria(r);
@@ -137,6 +137,10 @@ namespace BarberBooking.Server
                     string url = r.SalvaImmagine(richiesta.FotoServizio);
                     if (url == null) return Api.Stato(413);
                     servizio.ImageURL = url;
+                }
+                else if (string.IsNullOrEmpty(servizio.ImageURL) && bottega.ServiziTempi.TryGetValue(richiesta.NomeServizio, out var salvato))
+                {
+                    servizio.ImageURL = salvato.ImageURL;
                 }
                 bottega.ServiziTempi[richiesta.NomeServizio] = servizio;
                 return Api.Ok();

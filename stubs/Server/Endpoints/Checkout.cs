@@ -1,4 +1,4 @@
-// Stand-in for the app's back-end: checkout, statistics, loyalty points, client times and missed days (part 4, WP5: items 58-66, 105-107).
+// Stand-in for the app's back-end: checkout, statistics, loyalty points, client times and missed days.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -240,7 +240,7 @@ namespace BarberBooking.Server
             var cliente = Store.Db.Cliente(slot.ClienteUsername);
             if (cliente != null)
             {
-                cliente.LastPrenotazioneServita = slot.OraInizio;
+                if (slot.OraInizio > cliente.LastPrenotazioneServita) cliente.LastPrenotazioneServita = slot.OraInizio;
                 var tessera = bottega.InfoTesseraPunti;
                 if (tessera != null && tessera.TesseraPuntiAttiva)
                 {

@@ -1,4 +1,4 @@
-// Stand-in for the app's back-end: clients (part 2, WP6: items 70-75, 92, 96, 109, 110).
+// Stand-in for the app's back-end: clients.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the app's back-end: home endpoints (version, login, sign-up; items 118-124).
+// Stand-in for the app's back-end: home endpoints (version, login, sign-up).
 using System;
 using System.Collections.Generic;
 using System.Net;

@@ -1,4 +1,4 @@
-// Stand-in for the app's back-end: hours, closures, holidays, periodic appointments, working days and free slots (part 3, WP3: items 35-41, 52-57, 94, 95).
+// Stand-in for the app's back-end: hours, closures, holidays, periodic appointments, working days and free slots.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -149,14 +149,7 @@ namespace BarberBooking.Server
                 if (m == null) return Api.Stato(400);
                 var bottega = Store.Db.Bottega(m.Bottega) ?? r.Bottega;
                 if (bottega == null) return Api.Stato(404);
-                var cliente = r.Cliente;
-                // A client who has reached the shop's maximum of bookings is offered none.
-                if (cliente != null && bottega.Settings.MaxPrenotazioniUtente > 0
-                    && Gruppi(Store.Db.Prenotazioni.Where(x => x.ClienteUsername == cliente.Username && x.Bottega == bottega.Username && x.OraInizio >= DateTime.Now)) >= bottega.Settings.MaxPrenotazioniUtente)
-                {
-                    return Api.Ok(new ReturnSlotsFittiziModel());
-                }
-                return Api.Ok(SlotsLiberi(bottega, m.Giorno, m.Servizi, m.MinutiSlot, cliente));
+                return Api.Ok(SlotsLiberi(bottega, m.Giorno, m.Servizi, m.MinutiSlot, r.Cliente));
             });
 
             Api.Protetto(app, "POST", "/clienti/getGiorniLavoro", r =>

@@ -1,4 +1,4 @@
-// Stand-in for the app's back-end: posts and likes (part 4, WP7: items 111-115).
+// Stand-in for the app's back-end: posts and likes.
 using System;
 using System.Collections.Generic;
 using System.Linq;

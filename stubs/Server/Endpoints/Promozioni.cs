@@ -1,4 +1,4 @@
-// Stand-in for the app's back-end: promotions, notices, waiting queue (part 4, WP7: items 76-85, 91, 102, 103, 108).
+// Stand-in for the app's back-end: promotions, notices, waiting queue.
 using System;
 using System.Collections.Generic;
 using System.Linq;

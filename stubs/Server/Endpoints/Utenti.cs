@@ -1,4 +1,4 @@
-// Stand-in for the app's back-end: utenti endpoints (accounts, notifications, e-mail, password; items 1-14).
+// Stand-in for the app's back-end: utenti endpoints (accounts, notifications, e-mail, password).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -210,6 +210,7 @@ namespace barberbooking.Views.Clienti
             // Once set, this stays on for every later search on this page.
             forzaSessoNeutroInRicerca = true;
             this.frameVisualizzaSessoNeutro.IsVisible = false;
+            this.lastPagina = -1;
 
             this.DownloadUtentiTask();
         }
