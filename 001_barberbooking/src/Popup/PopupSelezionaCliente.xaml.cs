@@ -112,6 +112,8 @@ namespace barberbooking.Popup
             }
             // The flag is cleared before the call below so that call is not blocked by it.
             isDownloading = false;
+            if (!result.IsSuccessStatusCode)
+                return;
             lastResearch = filtro;
             lastPagina = pagina;
             // Runs again with the current text, picking up typing made during the request; it
