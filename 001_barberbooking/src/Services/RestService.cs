@@ -636,10 +636,14 @@ namespace barberbooking.Services
             {
                 // The Bearer header is set on the shared static client, so it applies to every
                 // later request from any instance. When App.Token is null or empty the header is
-                // left as it was, not cleared, so a previously set token keeps being sent.
+                // cleared, so no previously set token is sent.
                 if (!string.IsNullOrEmpty(App.Token))
                 {
                     _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", App.Token);
+                }
+                else
+                {
+                    _client.DefaultRequestHeaders.Authorization = null;
                 }
 
                 // A new HttpRequestMessage is built per call. Per-request settings go here, while
