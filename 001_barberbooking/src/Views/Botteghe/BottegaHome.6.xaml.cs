@@ -67,12 +67,11 @@ namespace barberbooking.Views.Botteghe
             root.BarBackgroundColor = Color.FromHex("#12204B");
             root.BarTextColor = Color.White;
 
-            Shell.Current.Navigation.PushAsync(root);
-
             // This blocks the calling thread for 100 ms. Right after it, MainPage is replaced by
-            // BottegaSposta, which swaps out the Shell that the push above went through.
+            // BottegaSposta, and the calendar page is then shown on top of the new MainPage.
             Thread.Sleep(100);
             App.Current.MainPage = new Botteghe.BottegaSposta();
+            App.Current.MainPage.Navigation.PushModalAsync(root);
         }
 
         void OnServito(object sender, System.EventArgs e)
