@@ -481,11 +481,13 @@ namespace barberbooking.Views.Botteghe
             {
                 if (await DisplayAlert("Attenzione", "Vuoi salvare le modifiche effettuate?", "Si", "No"))
                 {
-                    // Not awaited, so the page is popped while the save may still be running.
+                    // The save pops the page itself on success; otherwise the page stays open.
                     SaveToolbarItem_Clicked(null, null);
                 }
-
-                await Navigation.PopAsync();
+                else
+                {
+                    await Navigation.PopAsync();
+                }
             });
 
             // Returning true cancels the default back navigation; the popup above decides and pops
