@@ -135,8 +135,12 @@ namespace barberbooking.Views.Botteghe
                 }
                 catch (Exception)
                 {
-                    DisplayAlert("Attenzione!", "Qualcosa è andato storto!", "Ok");
-                    Navigation.PopAsync();
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        await DisplayAlert("Attenzione!", "Qualcosa è andato storto!", "Ok");
+                        await Navigation.PopAsync();
+                    });
+                    return;
 
                 }
             }
