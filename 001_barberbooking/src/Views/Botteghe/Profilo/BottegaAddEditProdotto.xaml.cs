@@ -262,8 +262,8 @@ namespace barberbooking.Views.Botteghe.Profilo
             {
                 if (await DisplayAlert("Attenzione", "Vuoi salvare le modifiche effettuate?", "Si", "No"))
                     SaveToolbarItem_Clicked(null, null);
-
-                await Navigation.PopAsync();
+                else
+                    await Navigation.PopAsync();
             });
 
             return true;
