@@ -160,12 +160,16 @@ namespace barberbooking.Views.Botteghe.Profilo
             BottegaSelected.GiorniFuturiPrenotabilieNelCalendarioDelCliente = GiorniFuturiPrenotabilieNelCalendarioDelCliente;
             BottegaSelected.MaxPrenotazioniAttiveUtente = MaxPrenotazioniAttiveUtente;
             BottegaSelected.MostraSoloOraInizioInPrenotazioniCliente = checkBox_MostraSoloOraInizioSlotPrenotazioneCliente.IsChecked;
-            // These four fields are parsed without a fallback, unlike the two values above.
-            BottegaSelected.MinutiDelayPrenotazioneGiornaliera = Int32.Parse(entry_MinutiDelayPrenotazioneGiornaliera.Text);
+            // These four fields keep their current value when the text is not a valid number.
+            if (Int32.TryParse(entry_MinutiDelayPrenotazioneGiornaliera.Text, out int minutiDelayParsed))
+                BottegaSelected.MinutiDelayPrenotazioneGiornaliera = minutiDelayParsed;
             BottegaSelected.CancellaPrenotazioniServite = checkBox_CancellarePrenotazioniServite.IsChecked;
-            BottegaSelected.NumeroSlotMediamenteAffollato = Int32.Parse(entry_NSlotMediamenteAffollato.Text);
-            BottegaSelected.NumeroSlotAffollato = Int32.Parse(entry_NSlotAffollato.Text);
-            BottegaSelected.MinutiMaxDisdettaPrenotazione = Int32.Parse(entry_MinutiMaxDisdettaPrenotazione.Text);
+            if (Int32.TryParse(entry_NSlotMediamenteAffollato.Text, out int nSlotMediamenteAffollatoParsed))
+                BottegaSelected.NumeroSlotMediamenteAffollato = nSlotMediamenteAffollatoParsed;
+            if (Int32.TryParse(entry_NSlotAffollato.Text, out int nSlotAffollatoParsed))
+                BottegaSelected.NumeroSlotAffollato = nSlotAffollatoParsed;
+            if (Int32.TryParse(entry_MinutiMaxDisdettaPrenotazione.Text, out int minutiMaxDisdettaParsed))
+                BottegaSelected.MinutiMaxDisdettaPrenotazione = minutiMaxDisdettaParsed;
 
             // The selection is matched by its enum name as text. Any name other than "DEFAULT" or
             // "CLASSICA" is stored as DEFAULT.
