@@ -442,7 +442,10 @@ namespace BarberBooking.Tests
                 t.Esegui("check Accettare i clienti manualmente = on", "check operatori possono disdire = off", "pick Minuti visualizzati nel calendario = 15",
                     "pick Servizio più gettonato = Barba", "pick Grafica scelta servizio = Blocchi", "type Giorni visibili nel calendario = 30", "type 'Affollato' = 8", "type 'Mediamente affollato' = 5");
                 Assert.Contains("Il numero di slot per giorno 'affollato' deve essere", t.Esegui("tap save_black_48dp"));
-                Assert.Contains("Impostazioni settate con successo.", t.Esegui("answer Ok", "type 'Affollato' = 2", "tap save_black_48dp"));
+                // back, then save: the page stays open with what was typed
+                Assert.Contains("Il numero di slot per giorno 'affollato' deve essere", t.Esegui("answer Ok", "back", "answer Si"));
+                Assert.Contains("«Blocchi»", t.Esegui("answer Ok"));
+                Assert.Contains("Impostazioni settate con successo.", t.Esegui("type 'Affollato' = 2", "tap save_black_48dp"));
                 Assert.Contains("== Impostazioni ==", t.Esegui("answer Ok"));
                 lock (Store.Lock)
                 {

@@ -206,11 +206,14 @@ namespace barberbooking.Views.Botteghe.Profilo
                 var confirm = await DisplayAlert("Attenzione", "Vuoi salvare le modifiche effettuate?", "Si", "No");
                 if (confirm == true)
                 {
-                    // Not awaited: the save runs while the pop below proceeds, so the page may
-                    // close before validation alerts or the server reply are shown.
+                    // The save pops the page itself on success; otherwise the page stays open
+                    // so its alerts are shown and the changes are kept.
                     SaveToolbarItem_Clicked(null, null);
                 }
-                await Navigation.PopAsync();
+                else
+                {
+                    await Navigation.PopAsync();
+                }
             });
             // Returning true always suppresses the default back navigation; the page is popped
             // from the dispatched callback instead.
