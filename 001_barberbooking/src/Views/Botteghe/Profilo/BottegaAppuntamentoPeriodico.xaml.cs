@@ -255,8 +255,8 @@ namespace barberbooking.Views.Botteghe.Profilo
         }
 
         /// <summary>
-        /// Returning true suppresses the default back navigation. The page is popped inside the
-        /// dispatched lambda once the dialog has been answered.
+        /// Returning true suppresses the default back navigation. Answering no pops the page inside
+        /// the dispatched lambda. Answering yes runs the save, which pops the page only on success.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
@@ -266,7 +266,10 @@ namespace barberbooking.Views.Botteghe.Profilo
                 {
                     SaveToolbarItem_Clicked(null, null);
                 }
-                await Navigation.PopAsync();
+                else
+                {
+                    await Navigation.PopAsync();
+                }
             });
             return true;
         }
