@@ -161,11 +161,11 @@ namespace barberbooking.Views.Botteghe.Profilo
                 var result = await DisplayAlert("Attenzione", "Vuoi salvare le modifiche effettuate?", "Si", "No");
                 if (result)
                 {
-                    // The save is not awaited, so the pop below runs at once; if validation fails,
-                    // its alert appears while the page is already closing.
+                    // The save is not awaited; it pops the page itself once it succeeds.
                     SaveToolbarItem_Clicked(null, null);
                 }
-                await Navigation.PopAsync();
+                else
+                    await Navigation.PopAsync();
             });
             return true;
         }
