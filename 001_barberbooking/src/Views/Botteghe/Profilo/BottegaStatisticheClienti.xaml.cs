@@ -105,6 +105,8 @@ namespace barberbooking.Views.Botteghe.Profilo
 
         void OnMorePageClicked(object sender, EventArgs e)
         {
+            if (statisticheRaggruppate == null)
+                return;
             pagina++;
             // Page n covers ranked entries n*10 to n*10+9. For example, the third page (pagina 2)
             // skips 20 and takes 10. Past the end, the slice is empty.
