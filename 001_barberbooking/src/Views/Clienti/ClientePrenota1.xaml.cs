@@ -500,7 +500,11 @@ namespace barberbooking.Views.Clienti
         void RightSwipe(System.Object sender, SwipedEventArgs e)
         {
             // Picks the entry just before the first selected one; when the first entry is selected
-            // it stays on it, and an empty carousel throws here.
+            // it stays on it, and an empty carousel is ignored.
+            if (date.Count == 0)
+            {
+                return;
+            }
             DataBottegaHome dataPrecedente = date[0];
             foreach (DataBottegaHome data in date)
             {
@@ -516,7 +520,11 @@ namespace barberbooking.Views.Clienti
         private void LeftSwipe(object sender, SwipedEventArgs e)
         {
             // Mirror of RightSwipe from the end: picks the entry just after the last selected one,
-            // or the last entry if that is selected.
+            // or the last entry if that is selected. An empty carousel is ignored.
+            if (date.Count == 0)
+            {
+                return;
+            }
             DataBottegaHome dataSuccessiva = date[date.Count - 1];
             for (int posiz = date.Count - 1; posiz >= 0; posiz--)
             {
