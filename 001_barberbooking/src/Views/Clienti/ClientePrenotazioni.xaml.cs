@@ -286,6 +286,7 @@ namespace barberbooking.Views.Clienti
                 var response = await App.RestService.DeletePrenotazionePeriodicaCliente(new SpostaOCancellaAppuntamentoPeriodicoModel { IdAppuntamentoPeriodico = _slotPrenotazione.Id, DataSpostamento = _slotPrenotazione.OraInizio.Date });
                 if (response.IsSuccessStatusCode)
                 {
+                    LocalNotificationService.DeleteNotifiche(_slotPrenotazione);
                     await GetMyPrenotazioni();
                     await DisplayAlert("Successo", "La prenotazione è stata annullata.", "Ok");
                 }
