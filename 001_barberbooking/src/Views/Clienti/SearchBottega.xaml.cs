@@ -210,6 +210,9 @@ namespace barberbooking.Views.Clienti
             // Once set, this stays on for every later search on this page.
             forzaSessoNeutroInRicerca = true;
             this.frameVisualizzaSessoNeutro.IsVisible = false;
+            // The setting changes the results, so the list restarts from page 0.
+            this.utenti.Clear();
+            this.pagina = 0;
             this.lastPagina = -1;
 
             this.DownloadUtentiTask();
