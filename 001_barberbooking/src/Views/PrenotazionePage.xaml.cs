@@ -83,6 +83,9 @@ namespace barberbooking.Views
 
                 // UtenteCliente is captured by the lambda, so a tap uses whatever value the load
                 // step has set by then.
+                if (UtenteCliente == null)
+                    return;
+
                 HttpResponseMessage response = await App.RestService.GetMyCliente(UtenteCliente.Username);
 
                 if (response.IsSuccessStatusCode)
