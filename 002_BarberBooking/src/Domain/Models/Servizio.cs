@@ -1,3 +1,4 @@
+using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MongoDB.Bson;
@@ -27,11 +28,11 @@ namespace BarberBooking.Domain.Models
         }
 
         /// <summary>
-        /// The hash uses only Prezzo.
+        /// The hash uses only Nome.
         /// </summary>
         public override int GetHashCode()
         {
-            return -681730281 + this.Prezzo.GetHashCode();
+            return -681730281 + (this.Nome == null ? 0 : StringComparer.CurrentCulture.GetHashCode(this.Nome));
         }
     }
 }
