@@ -122,10 +122,10 @@ namespace DevExpress.XamarinForms.Charts {
 		}
 
 		/// <summary>
-		/// Item changes in the collection only forward the event; the legend is rebuilt only when a
-		/// property or the whole data source changes.
+		/// Item changes in the collection rebuild the legend and then forward the event.
 		/// </summary>
 		protected override void DataSourceCollectionChanged(object sender, DataChangedEventArgs e) {
+			GenerateLegendItems();
 			RaiseDataChanged(e);
 		}
 
