@@ -179,9 +179,11 @@ namespace DevExpress.XamarinForms.Editors {
 
         protected override void OnBindingContextChanged() {
             base.OnBindingContextChanged();
-            // Only DefaultThemeStyle receives the new context here. User styles receive it when
-            // they are assigned.
+            // DefaultThemeStyle and any assigned user styles receive the new context here.
             SetInheritedBindingContext(DefaultThemeStyle, BindingContext);
+            foreach(CalendarCellStyle style in new CalendarCellStyle[] { DayCellStyle, DayOfWeekCellStyle, MonthCellStyle, YearCellStyle, HeaderStyle }) {
+                if(style != null) SetInheritedBindingContext(style, BindingContext);
+            }
         }
         
         void OnStylePropertyChanged(object sender, PropertyChangedEventArgs e) {
