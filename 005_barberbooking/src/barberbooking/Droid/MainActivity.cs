@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using Android;
 using Android.App;
@@ -94,6 +95,7 @@ namespace barberbooking.Droid
             // OnStart runs on every start, so any permission still not granted is requested again.
             base.OnStart();
             
+            var pending = new List<string>();
             try
             {
                 // Calendar
@@ -101,7 +103,7 @@ namespace barberbooking.Droid
                 {
                     // Only write access is checked, but read access is requested with it.
                     string[] permissions = new string[] { "android.permission.WRITE_CALENDAR" , "android.permission.READ_CALENDAR" };
-                    this.RequestPermissions(permissions, 0);
+                    pending.AddRange(permissions);
                 }
 
             }
@@ -113,24 +115,26 @@ namespace barberbooking.Droid
             
             
             // If Android 12L
-            if (Build.VERSION.SdkInt < BuildVersionCodes.SV2) return;
-            
-            // Every request uses code 0.
-            if (this.CheckSelfPermission("android.permission.SCHEDULE_EXACT_ALARM") != Permission.Granted)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.SV2)
             {
-                string[] permissions = new string[] { "android.permission.SCHEDULE_EXACT_ALARM" };
-                this.RequestPermissions(permissions, 0);
-            }
+                if (this.CheckSelfPermission("android.permission.SCHEDULE_EXACT_ALARM") != Permission.Granted)
+                {
+                    string[] permissions = new string[] { "android.permission.SCHEDULE_EXACT_ALARM" };
+                    pending.AddRange(permissions);
+                }
       
 
-            // POST_NOTIFICATIONS exists only from API 33.
-            if (Build.VERSION.SdkInt < BuildVersionCodes.Tiramisu) return;
-            
-            if (this.CheckSelfPermission("android.permission.POST_NOTIFICATIONS") != Permission.Granted)
-            {
-                string[] permissions = new string[] {"android.permission.POST_NOTIFICATIONS"};
-                this.RequestPermissions(permissions, 0);
+                // POST_NOTIFICATIONS exists only from API 33.
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu && this.CheckSelfPermission("android.permission.POST_NOTIFICATIONS") != Permission.Granted)
+                {
+                    string[] permissions = new string[] {"android.permission.POST_NOTIFICATIONS"};
+                    pending.AddRange(permissions);
+                }
             }
+
+            // Everything still missing is asked for in one request, with code 0.
+            if (pending.Count > 0)
+                this.RequestPermissions(pending.ToArray(), 0);
         }
     }
 }
