@@ -260,8 +260,9 @@ namespace barberbooking.Views
 
             this.isDownloading = false;
 
-            // These are updated even when the request fails, so a failed search is not retried
-            // until the filter, page or type changes.
+            // Only a completed search is recorded, so a failed one is tried again by the next poll.
+            if (!a.IsSuccessStatusCode)
+                return;
             this.lastResearch = filtro;
             this.lastPagina = pagina;
             this.lastTipoUtente = tipoUtente;

@@ -194,8 +194,9 @@ namespace barberbooking.Views.Clienti
 
             //Reset states
             this.isDownloading = false;
-            // The filter and page are recorded even when the response failed. The same request is
-            // then skipped until one of them changes.
+            // Only a completed search is recorded, so a failed one is tried again by the next poll.
+            if (!findPartnersResponse.IsSuccessStatusCode)
+                return;
             this.lastResearch = filtro;
             this.lastPagina = pagina;
         }
