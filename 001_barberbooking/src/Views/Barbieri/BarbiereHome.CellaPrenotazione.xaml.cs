@@ -6,7 +6,7 @@ namespace barberbooking.Views.Barbieri
 {
     public partial class BarbiereHome
     {
-        private sealed partial class ms
+        private sealed partial class CellaPrenotazione
         {
             internal BarbiereHome root;
 

@@ -54,7 +54,7 @@ namespace barberbooking.Views.Barbieri
         {
             InitializeComponent();
             this.collectionData.ItemTemplate = this.TemplateData();
-            this.listView.ItemTemplate = new DataTemplate(() => new ms { root = this }.LoadDataTemplate());
+            this.listView.ItemTemplate = new DataTemplate(() => new CellaPrenotazione { root = this }.LoadDataTemplate());
 
             // The two pickers do different things. datePickerSpostamento opens a new booking on
             // the first shop for the picked date, and datePickerData only changes the day shown on

@@ -36,7 +36,7 @@ public partial class ClienteProfilo : ContentPage
 	}
 
 	/// <summary>
-	/// One card of collectionVServizi (template ef); the stepper writes TempoServizio back.
+	/// One card of collectionVServizi (template CardServizio); the stepper writes TempoServizio back.
 	/// </summary>
 	private class ServizioTempoCliente : BindableObject
 	{
@@ -71,8 +71,8 @@ public partial class ClienteProfilo : ContentPage
 			serviziTempi.Add(new ServizioTempoCliente { NomeServizio = servizio.Key, TempoServizio = servizio.Value });
 
 		listAppuntamentiSaltati.ItemsSource = appuntamentiSaltati;
-		// The XAML item template is a placeholder: the cards are built by ef.
-		collectionVServizi.ItemTemplate = new DataTemplate(() => new ef { root = this }.LoadDataTemplate());
+		// The XAML item template is a placeholder: the cards are built by CardServizio.
+		collectionVServizi.ItemTemplate = new DataTemplate(() => new CardServizio { root = this }.LoadDataTemplate());
 		collectionVServizi.ItemsSource = serviziTempi;
 		Blocca.Clicked += Blocca_Clicked;
 		datePicker_Invisible.DateSelected += DatePicker_Invisible_DateSelected;
@@ -437,7 +437,7 @@ public partial class ClienteProfilo : ContentPage
 		}
 	}
 
-	private sealed partial class ef
+	private sealed partial class CardServizio
 	{
 		internal ClienteProfilo root;
 
