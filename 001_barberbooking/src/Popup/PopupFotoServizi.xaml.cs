@@ -19,14 +19,14 @@ namespace barberbooking.Popup
         private void Inizializzazione()
         {
 
-            for (int i = 0; i < 23; i++)
+            for (int i = 0; i < Models.Constant.numeroImmaginiPrefefiniteServizi; i++)
             {
-                int row = i % 4; // Colonna della griglia
-                int col = i / 4; // Riga della griglia
+                int col = i % 4; // Colonna della griglia
+                int row = i / 4; // Riga della griglia
 
                 // A new Auto-height row starts at column 0. Example: 23 icons give 6 rows, the
                 // last holding 3, and i=22 lands at column 2, row 5.
-                if (row == 0)
+                if (col == 0)
                 {
                     // Aggiunge una nuova riga ogni 4 immagini
                     grid.RowDefinitions.Add(new RowDefinition
@@ -55,8 +55,8 @@ namespace barberbooking.Popup
                 };
                 image.GestureRecognizers.Add(tapGestureRecognizer);
 
-                // Add takes column, then row, so "row" is the column here.
-                grid.Children.Add(image, row, col);
+                // Add takes column, then row.
+                grid.Children.Add(image, col, row);
             }
         }
 
