@@ -144,10 +144,10 @@ namespace barberbooking.Views
             switch (utente.TipoUtente)
             {
                 case TipoUtente.Bottega:
-                    System.Net.Http.HttpResponseMessage a = await App.RestService.GetMyBottega(utente.Username);
-                    if (a.IsSuccessStatusCode)
+                    System.Net.Http.HttpResponseMessage rispostaBottega = await App.RestService.GetMyBottega(utente.Username);
+                    if (rispostaBottega.IsSuccessStatusCode)
                     {
-                        Bottega bottega = Utili.DeserializeJSON<Bottega>(await a.Content.ReadAsStringAsync());
+                        Bottega bottega = Utili.DeserializeJSON<Bottega>(await rispostaBottega.Content.ReadAsStringAsync());
                         await Navigation.PushAsync(new BottegaProfilo(utente, bottega));
                     }
                     else
@@ -157,10 +157,10 @@ namespace barberbooking.Views
                     break;
 
                 case TipoUtente.Barbiere:
-                    System.Net.Http.HttpResponseMessage b = await App.RestService.GetMyBarbiere(utente.Username);
-                    if (b.IsSuccessStatusCode)
+                    System.Net.Http.HttpResponseMessage rispostaBarbiere = await App.RestService.GetMyBarbiere(utente.Username);
+                    if (rispostaBarbiere.IsSuccessStatusCode)
                     {
-                        Barbiere barbiere = Utili.DeserializeJSON<Barbiere>(await b.Content.ReadAsStringAsync());
+                        Barbiere barbiere = Utili.DeserializeJSON<Barbiere>(await rispostaBarbiere.Content.ReadAsStringAsync());
                         await Navigation.PushAsync(new Barbieri.BarbiereProfilo(utente, barbiere));
                     }
                     else
@@ -170,13 +170,13 @@ namespace barberbooking.Views
                     break;
 
                 case TipoUtente.Cliente:
-                    System.Net.Http.HttpResponseMessage c = await App.RestService.GetMyCliente(utente.Username);
-                    if (c.IsSuccessStatusCode)
+                    System.Net.Http.HttpResponseMessage rispostaCliente = await App.RestService.GetMyCliente(utente.Username);
+                    if (rispostaCliente.IsSuccessStatusCode)
                     {
-                        Cliente cliente = Utili.DeserializeJSON<Cliente>(await c.Content.ReadAsStringAsync());
+                        Cliente cliente = Utili.DeserializeJSON<Cliente>(await rispostaCliente.Content.ReadAsStringAsync());
                         await Navigation.PushAsync(new Clienti.ClienteProfilo(utente, cliente));
                     }
-                    else if (c.StatusCode == HttpStatusCode.NotFound)
+                    else if (rispostaCliente.StatusCode == HttpStatusCode.NotFound)
                     {
                         this.utenti.Remove(utente);
                     }
@@ -231,10 +231,10 @@ namespace barberbooking.Views
                 Pagina = pagina
             };
 
-            System.Net.Http.HttpResponseMessage a = await App.RestService.GetUtenti(search);
-            if (a.IsSuccessStatusCode)
+            System.Net.Http.HttpResponseMessage risposta = await App.RestService.GetUtenti(search);
+            if (risposta.IsSuccessStatusCode)
             {
-                List<UtenteClient> utentiJSON = Utili.DeserializeJSON<List<UtenteClient>>(await a.Content.ReadAsStringAsync());
+                List<UtenteClient> utentiJSON = Utili.DeserializeJSON<List<UtenteClient>>(await risposta.Content.ReadAsStringAsync());
 
                 // Only a new filter, a new type or a higher page number changes the list. A
                 // repeated or lower page with the same filter and type adds nothing.
@@ -261,7 +261,7 @@ namespace barberbooking.Views
             this.isDownloading = false;
 
             // Only a completed search is recorded, so a failed one is tried again by the next poll.
-            if (!a.IsSuccessStatusCode)
+            if (!risposta.IsSuccessStatusCode)
                 return;
             this.lastResearch = filtro;
             this.lastPagina = pagina;
