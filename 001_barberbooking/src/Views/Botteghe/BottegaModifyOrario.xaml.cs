@@ -494,7 +494,7 @@ namespace barberbooking.Views.Botteghe {
                         //Ripristino settimana lavorativa
                         var pathResponse = await App.RestService.GetMyBottega(App.Utente.Username);
                         if (pathResponse.IsSuccessStatusCode) {
-                            App.Bottega = (Bottega)Utili.DeserializeJSON<Bottega>(await pathResponse.Content.ReadAsStringAsync());
+                            App.Bottega = Utili.DeserializeJSON<Bottega>(await pathResponse.Content.ReadAsStringAsync());
                         }
                         await Navigation.PopAsync();
                     }
