@@ -99,16 +99,16 @@ namespace barberbooking.Views.Barbieri
         {
             base.OnDisappearing();
 
-            IStatusBarChangeColor tmp = DependencyService.Get<IStatusBarChangeColor>();
+            IStatusBarChangeColor statusbar = DependencyService.Get<IStatusBarChangeColor>();
             if (Application.Current.RequestedTheme == OSAppTheme.Dark)
             { //Check android + scherma impostato su telefono
-                if (tmp != null)
-                    tmp.SetStatusBarColor(Color.Black, false);
+                if (statusbar != null)
+                    statusbar.SetStatusBarColor(Color.Black, false);
             }
             else
             {
-                if (tmp != null)
-                    tmp.SetStatusBarColor(Color.White, true);
+                if (statusbar != null)
+                    statusbar.SetStatusBarColor(Color.White, true);
             }
         }
 
