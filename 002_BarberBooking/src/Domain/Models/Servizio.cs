@@ -15,7 +15,7 @@ namespace BarberBooking.Domain.Models
         public float Prezzo { get; set; }
 
         /// <summary>
-        /// Two services are equal when their names match by an ordinal, case-sensitive comparison.
+        /// Two services are equal when their names match by a culture-sensitive, case-sensitive comparison.
         /// The price is ignored.
         /// </summary>
         public override bool Equals(object obj)
