@@ -70,6 +70,8 @@ namespace BarberBooking.Tests
                 string s = Accedi(t, "mario_barbiere", "mario123");
                 Assert.Contains("tabs: *Home* | Profilo", s);
                 Assert.Contains("listView: (empty)", s);
+                var (carta, testi) = JobsBottegaGiornoTests.TesseraNonSelezionata();
+                Assert.All(testi, testo => Assert.NotEqual(carta, testo));
                 DateTime giorno = GiornoAperto();
                 Prenota(t, giorno, "Barba", "10:00 - 10:15", "Paolo Neri");
                 s = Prenota(t, giorno, "Taglio", "9:00 - 9:30", "Anna Bruni");

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using barberbooking.Views.Botteghe;
+using barberbooking.Views.Clienti;
 using BarberBooking.Domain.Models;
 using BarberBooking.Server;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BarberBooking.Tests
@@ -84,6 +88,20 @@ namespace BarberBooking.Tests
             return schermo;
         }
 
+        // The page on top of the tab shown.
+        internal static Page Pagina() => ((NavigationPage)((TabbedPage)Application.Current.MainPage).CurrentPage).CurrentPage;
+
+        // A tile of the strip of days (the Home's collectionData) for a day not selected: its card's colour and its texts'.
+        internal static (Color Carta, Color[] Testi) TesseraNonSelezionata() => Android.OS.Looper.MainLooper.Send(() =>
+        {
+            var casa = Pagina();
+            var striscia = (CollectionView)casa.GetType().GetField("collectionData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(casa);
+            var tessera = (Grid)striscia.ItemTemplate.CreateContent();
+            tessera.BindingContext = striscia.ItemsSource.Cast<BottegaHome.DataBottegaHome>().First(x => !x.Selezionata);
+            var carta = (Frame)tessera.Children[0];
+            return (carta.BackgroundColor, ((StackLayout)carta.Content).Children.OfType<Label>().Select(x => x.TextColor).ToArray());
+        });
+
         [Fact]
         public void B01_AgendaDelGiorno_GrigliaListaGiorniPromozioneCoda()
         {
@@ -101,6 +119,8 @@ namespace BarberBooking.Tests
                 string oggi = t.Accedi(Bottega, "salone123");
                 Assert.Contains("[" + Etichetta(DateTime.Today) + "]", oggi);
                 Assert.Contains("listView:", oggi);
+                var (carta, testi) = TesseraNonSelezionata();
+                Assert.All(testi, testo => Assert.NotEqual(carta, testo));
 
                 // The day's tile in the strip of days.
                 string lista = t.Esegui("tap " + giorno.ToString("dd") + " > button");
@@ -344,7 +364,13 @@ namespace BarberBooking.Tests
 
                 var giorno = Pieno();
                 t.Esegui("answer Ok", "tap label_giorno", "date " + Data(giorno));
-                string orari = t.Esegui("tap +", "tap Barba", "tap Prosegui");
+                Assert.Contains("Devi scegliere almeno un servizio", t.Esegui("tap +", "tap Prosegui"));
+                // Each service's icon, name and price lie over its row's selection frame, where they are seen.
+                var posti = Android.OS.Looper.MainLooper.Send(() => ((Grid)typeof(ClientePrenota).GetField("grid_Servizi", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Pagina()))
+                    .Children.OfType<Grid>().Where(riga => riga.Children.OfType<Frame>().Any(x => x.BindingContext is string))
+                    .Select(riga => riga.Children.IndexOf(riga.Children.OfType<Frame>().Single(x => x.BindingContext is string))).ToList());
+                Assert.Equal(new[] { 0, 0, 0, 0 }, posti);
+                string orari = t.Esegui("answer Ok", "tap Barba", "tap Prosegui");
                 Assert.Contains("[9:30 - 9:50] · [Luigi Verdi]", orari);
                 t.Esegui("tap 9:30 - 9:50 > Luigi Verdi", "type editor_NomeCompleto = Anna Blu");
                 Assert.Contains("Lo slot è stato riservato.", t.Esegui("tap Prenota l'appuntamento"));

@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using BarberBooking.Domain.Models;
 using BarberBooking.Server;
 using Plugin.LocalNotification;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BarberBooking.Tests
@@ -27,6 +28,11 @@ namespace BarberBooking.Tests
                 Assert.Contains("Barberia nel centro di Milano", s);
                 Assert.Contains("collectionProdotti: 3 rows", s);
                 Assert.Contains("[Shampoo antiforfora] · [9,50€]", s);
+                // Read again, as a layout or a refresh reads it, the strip holds the same products.
+                var prodotti = Android.OS.Looper.MainLooper.Send(() => ((CollectionView)typeof(barberbooking.Views.Clienti.ClienteHome)
+                    .GetField("collectionProdotti", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(JobsBottegaGiornoTests.Pagina())).ItemsSource);
+                Assert.Equal(3, prodotti.Cast<object>().Count());
+                Assert.Equal(3, prodotti.Cast<object>().Count());
             }
         }
 
@@ -143,6 +149,14 @@ namespace BarberBooking.Tests
                 ScegliGiorno(t);
                 t.Esegui("tap " + Orari(t.Phone.Screen).First().Orario);
                 Assert.Contains("Hai raggiunto il massimo numero di prenotazioni effettuabili.", t.Esegui("tap Prenota l'appuntamento"));
+
+                // A shop the server no longer has: the Prenota tab shows no services, and the app goes on.
+                SulServer(db => db.Cliente("marco_cliente").BottegaAssociata = "salone_chiuso");
+                t.Esegui("answer Ok", "tab Profilo", "tap buttonDisconnettiti", "answer Si");
+                Assert.DoesNotContain("!! crash", t.Accedi("marco_cliente", "marco123"));
+                string senzaSalone = t.Esegui("tab Prenota");
+                Assert.Contains("*Prenota*", senzaSalone);
+                Assert.DoesNotContain("[Taglio]", senzaSalone);
             }
         }
 
@@ -151,6 +165,8 @@ namespace BarberBooking.Tests
         {
             using (var t = Marco())
             {
+                // Tomorrow is closed, so the day before the booking lies ahead whatever the hour the test runs at.
+                SulServer(db => Salone(db).Chiusure.Add(DateTime.Today.AddDays(1)));
                 t.Esegui("tap Barba", "tap Prosegui");
                 DateTime giorno = ScegliGiorno(t);
                 var scelto = Orari(t.Phone.Screen).First();

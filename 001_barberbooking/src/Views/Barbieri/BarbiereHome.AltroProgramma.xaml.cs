@@ -364,9 +364,9 @@ namespace barberbooking.Views.Barbieri
                         }
                     };
 
-                    chip.SetBinding(Label.TextProperty, "Day");
+                    ((Label)((Frame)((Grid)chip.Content).Children[1]).Content).SetBinding(Label.TextProperty, "Day");
 
-                    layoutForCell.SetBinding(Label.TextProperty, "DayOfChat");
+                    ((Label)layoutForCell.Content).SetBinding(Label.TextProperty, "DayOfChat");
                     labelData.SetBinding(Label.TextProperty, "DayText");
 
                     Grid gridItem = new Grid
@@ -513,10 +513,9 @@ namespace barberbooking.Views.Barbieri
             {
                 try
                 {
-                    // Builds the date from the item's Day text and the current month and year. An
-                    // unpadded day such as "5" or a day the month lacks fails ParseExact, and the
-                    // catch below skips that item.
-                    date = DateTime.ParseExact(item.Day + " " + CurrentMonth.ToString() + " " + CurrentYear, "dd MM yyyy", null);
+                    // Builds the date from the item's Day text and the current month and year. A
+                    // day the month lacks fails ParseExact, and the catch below skips that item.
+                    date = DateTime.ParseExact(item.Day + " " + CurrentMonth.ToString() + " " + CurrentYear, "d M yyyy", null);
 
                     if (datesAppuntamenti.Contains(date))
                     {
@@ -645,16 +644,18 @@ namespace barberbooking.Views.Barbieri
 
             Utils.loading();
 
-            // FindIndex returns -1 when the AppoId is missing, and the indexer then throws before
-            // the loading indicator is stopped.
+            // FindIndex returns -1 when the AppoId is missing, and the list then keeps what it has.
             int position = appuntamenti.FindIndex(x => x.AppoId == appuntamento.AppoId);
             appuntamento.BarbiereLetto = true;
-            appuntamenti[position] = appuntamento;
-            this.listView.ItemsSource = appuntamenti;
+            if (position >= 0)
+                appuntamenti[position] = appuntamento;
+            // Shows only the appointments of the chosen day, as setDateForDay does.
+            List<Appuntamento> appuntamentiGiorno = appuntamenti.Where(x => x.DateTime.Date == selectedDate.Date).ToList();
+            this.listView.ItemsSource = appuntamentiGiorno;
             this.listView.IsVisible = true;
             // The list height is fixed at 140 per row, so the height always follows the number of
             // items shown.
-            this.listView.HeightRequest = appuntamenti.Count * 140;
+            this.listView.HeightRequest = appuntamentiGiorno.Count * 140;
 
             await FirebaseComunication.deleteBarberAppointment(appuntamento);
 

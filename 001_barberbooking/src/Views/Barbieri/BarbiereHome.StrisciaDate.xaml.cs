@@ -79,8 +79,8 @@ namespace barberbooking.Views.Barbieri
                 // "dd" shows the two-digit day of month, e.g. 05; "ddd" below shows the
                 // abbreviated weekday in the current culture.
                 labelNumero.SetBinding(Label.TextProperty, new Binding("Data", stringFormat: "{0:dd}"));
-                // Text colour follows the app theme: white in light theme, black in dark theme.
-                labelNumero.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+                // Text colour follows the app theme: black in light theme, white in dark theme.
+                labelNumero.SetAppThemeColor(Label.TextColorProperty, Color.Black, Color.White);
                 stack.Children.Add(labelNumero);
 
                 var labelGiorno = new Label
@@ -92,7 +92,7 @@ namespace barberbooking.Views.Barbieri
                     VerticalTextAlignment = TextAlignment.Center
                 };
                 labelGiorno.SetBinding(Label.TextProperty, new Binding("Data", stringFormat: "{0:ddd}"));
-                labelGiorno.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+                labelGiorno.SetAppThemeColor(Label.TextColorProperty, Color.Black, Color.White);
                 stack.Children.Add(labelGiorno);
 
                 frameData.Content = stack;

@@ -46,7 +46,7 @@ namespace barberbooking.Views.Botteghe
             // "dd" always gives two digits, so the 5th shows as "05".
             dayLabel.SetBinding(Label.TextProperty, new Binding("Data", stringFormat: "{0:dd}"));
             // The first colour applies in the light theme and the second in the dark theme.
-            dayLabel.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+            dayLabel.SetAppThemeColor(Label.TextColorProperty, Color.Black, Color.White);
             dateStack.Children.Add(dayLabel);
 
             var weekdayLabel = new Label
@@ -59,7 +59,7 @@ namespace barberbooking.Views.Botteghe
             };
             // "ddd" gives the short weekday name in the current culture.
             weekdayLabel.SetBinding(Label.TextProperty, new Binding("Data", stringFormat: "{0:ddd}"));
-            weekdayLabel.SetAppThemeColor(Label.TextColorProperty, Color.White, Color.Black);
+            weekdayLabel.SetAppThemeColor(Label.TextColorProperty, Color.Black, Color.White);
             dateStack.Children.Add(weekdayLabel);
 
             dateFrame.Content = dateStack;

@@ -48,7 +48,10 @@ namespace barberbooking.Views.Clienti
         async void DownloadInfoUtenteBottega(string utente)
         {
             //Scarico i dati della bottega dal database
-            string json = await (await App.RestService.GetMyBottega(utente)).Content.ReadAsStringAsync();
+            HttpResponseMessage risposta = await App.RestService.GetMyBottega(utente);
+            if (!risposta.IsSuccessStatusCode)
+                return;
+            string json = await risposta.Content.ReadAsStringAsync();
             _bottega = json.DeserializeJSON<BarberBooking.Domain.Models.Bottega>();
 
             //Scarico i dati dell'utente associato alla bottega dal database
@@ -225,11 +228,9 @@ namespace barberbooking.Views.Clienti
                 {
                     stackProdotti.IsVisible = true;
                     int counterProdotti = 0;
-                    // The counter is captured and incremented on each enumeration, and the query
-                    // is lazy, so only the first pass yields five items; any later re-enumeration
-                    // of ItemsSource starts from the already advanced counter and yields fewer or
-                    // none.
-                    var prodottiTaken = prodotti.Where(x => counterProdotti++ < 5);
+                    // The query counts as it goes, so it is read once into a list: every later
+                    // enumeration of ItemsSource shows the same first five.
+                    var prodottiTaken = prodotti.Where(x => counterProdotti++ < 5).ToList();
                     collectionProdotti.ItemsSource = prodottiTaken;
                 }
             }

@@ -254,6 +254,9 @@ namespace barberbooking.Views.Clienti
         {
             HttpResponseMessage client = await App.RestService.GetMyBottega(utente);
 
+            if (!client.IsSuccessStatusCode)
+                return;
+
             string content = await client.Content.ReadAsStringAsync();
 
             this._bottega = Utili.DeserializeJSON<BarberBooking.Domain.Models.Bottega>(content);
@@ -638,11 +641,11 @@ namespace barberbooking.Views.Clienti
                     // below.
                     grid_Servizi.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
 
+                    grid.Children.Add(frame, 0, 4, 0, 1);
                     grid.Children.Add(frameButton, 0, 4, 0, 1);
                     grid.Children.Add(frameIcon, 0, 1, 0, 1);
                     grid.Children.Add(labelNome, 1, 2, 0, 1);
                     grid.Children.Add(labelPrice, 3, 4, 0, 1);
-                    grid.Children.Add(frame, 0, 4, 0, 1);
 
                     if (imageNew != null)
                         grid.Children.Add(imageNew, 0, 4, 0, 1);
@@ -745,7 +748,7 @@ namespace barberbooking.Views.Clienti
 
         async void ButtonAvanti_Clicked(object sender, EventArgs e)
         {
-            if (servizi.Count == 0 && App.Utente.TipoUtente == TipoUtente.Cliente)
+            if (servizi.Count == 0 && (App.Utente.TipoUtente == TipoUtente.Cliente || minuti == 0))
             {
                 await DisplayAlert("Attenzione!", "Devi scegliere almeno un servizio", "Ok");
                 return;
