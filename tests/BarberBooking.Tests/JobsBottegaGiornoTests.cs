@@ -367,8 +367,7 @@ namespace BarberBooking.Tests
                 Assert.Contains("Devi scegliere almeno un servizio", t.Esegui("tap +", "tap Prosegui"));
                 // Each service's icon, name and price lie over its row's selection frame, where they are seen.
                 var posti = Android.OS.Looper.MainLooper.Send(() => ((Grid)typeof(ClientePrenota).GetField("grid_Servizi", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Pagina()))
-                    .Children.OfType<Grid>().Where(riga => riga.Children.OfType<Frame>().Any(x => x.BindingContext is string))
-                    .Select(riga => riga.Children.IndexOf(riga.Children.OfType<Frame>().Single(x => x.BindingContext is string))).ToList());
+                    .Children.OfType<Grid>().SelectMany(riga => riga.Children.OfType<Frame>().Where(x => x.BindingContext is string).Select(x => riga.Children.IndexOf(x))).ToList());
                 Assert.Equal(new[] { 0, 0, 0, 0 }, posti);
                 string orari = t.Esegui("answer Ok", "tap Barba", "tap Prosegui");
                 Assert.Contains("[9:30 - 9:50] · [Luigi Verdi]", orari);
